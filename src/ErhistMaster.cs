@@ -1,0 +1,771 @@
+using System;
+using System.Data.SQLite;
+
+/// <summary>
+/// Builds the erhist history table from the params snapshots and the erhistset change log. Each
+/// change becomes a full row copied from the previous one, with the changed parameter and its
+/// timestamp replaced.
+/// </summary>
+internal class ErhistMaster
+{
+  private Obvavan.Tracelog G_tracelog;
+  private SqlMaster G_sqlMaster;
+
+  public ErhistMaster(Obvavan.Tracelog tracelog)
+  {
+    G_tracelog = tracelog;
+    G_sqlMaster = new SqlMaster(tracelog);
+  }
+
+  public int FirstLineErhist(SQLiteConnection connection)
+  {
+    int i;
+    string[] ary;
+    SQLiteDataReader reader;
+    SQLiteCommand sqlite_cmd1;
+    string ss;
+    IDisposable dw;
+    SqlMaster sql_eh = new SqlMaster(G_tracelog);
+
+    try
+    {
+      SqlMaster sqlMaster;
+      // Picks the params snapshot to seed from, chosen by comparing its DTime with the erhistset
+      // point returned by PointIDReturn.
+      int num = IDParamsReturn(connection);
+      ss = "SELECT * FROM params WHERE params.ID = " + num;
+      sqlite_cmd1 = new SQLiteCommand(ss, connection);
+      reader = sqlite_cmd1.ExecuteReader();
+      // Read() is not checked. If no params row has this ID, reader[i] throws, and the catch
+      // returns -1.
+      reader.Read();
+      ary = new string[reader.FieldCount];
+      for (i = 0; i < ary.Length; ++i)
+      {
+        // Columns 2 through 5 are written as "0" and every other column is copied from the
+        // snapshot. Column 0 is overwritten again in GetSqlInsertForErhist.
+        switch (i - 2)
+        {
+          case 0:
+          case 1:
+          case 2:
+          case 3:
+            ary[i] = "0";
+            continue;
+        }
+        ary[i] = reader[i].ToString();
+      }
+      reader.Close();
+      ss = GetSqlInsertForErhist("erhist", ary);
+      sqlite_cmd1.CommandText = ss;
+      sqlite_cmd1.ExecuteNonQuery();
+      // sqlMaster is assigned but never read afterwards.
+      sqlMaster = sql_eh;
+      dw = sql_eh as IDisposable;
+      if (dw != null)
+        dw.Dispose();
+    }
+    catch (Exception ex)
+    {
+      G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 156, "FirstLineErhist()", ex.ToString());
+      return -1;
+    }
+    return 0;
+  }
+
+  public int UpdateLine(SQLiteConnection connection)
+  {
+    new SqlMaster(G_tracelog);
+
+    string sql = "SELECT * FROM erhistset";
+    try
+    {
+      var reader = new SQLiteCommand(sql, connection).ExecuteReader();
+      var comand = new SQLiteCommand("BEGIN", connection);
+      comand.ExecuteNonQuery();
+      while (reader.Read())
+      {
+        DateTime temp_dt = new DateTime();
+        temp_dt = DateTime.Parse(reader[1].ToString());
+        // Only changes at or after the seed snapshot's time are applied. DTParamsReturn runs its
+        // queries again on every row, so each iteration costs several full reads.
+        if (temp_dt.Ticks >= DTParamsReturn(connection))
+        {
+          // The last erhist row is duplicated first, and the UPDATE below then changes only that
+          // copy. Without the copy, the previous history row would be overwritten.
+          NextLineErhist(connection);
+          // The parameter number from column 2 is concatenated into the column name, so it must
+          // name an existing pN column of erhist.
+          string upd = "UPDATE erhist SET DTime = @dtime,p" + reader[2].ToString() + " = @value WHERE erhist.ID = (SELECT MAX(ID) FROM erhist)";
+          comand.CommandText = upd;
+          comand.Parameters.Clear();
+          comand.Parameters.AddWithValue("@dtime", reader[1].ToString());
+          comand.Parameters.AddWithValue("@value", reader[3]);
+          try
+          {
+            // A failed update is ignored, so the duplicated row stays unchanged and the loop moves
+            // on to the next change.
+            comand.ExecuteNonQuery();
+          }
+          catch (Exception)
+          {
+          }
+        }
+      }
+      // Parameters are cleared so that COMMIT runs without leftover bindings.
+      comand.Parameters.Clear();
+      comand.CommandText = "COMMIT";
+      comand.ExecuteNonQuery();
+    }
+    catch (Exception ex)
+    {
+      G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 293, "UpdateLine()", ex.ToString());
+      return -1;
+    }
+    return 0;
+  }
+
+  public int FillErhist(SQLiteConnection open_connection)
+  {
+    string[] row = null;
+    SQLiteDataReader sourse_reader;
+    int transaction_units_count;
+    string sql;
+    string[] fields_name = null;
+
+    if (G_sqlMaster.CreateTableErhist(open_connection) == -1)
+      return -1;
+
+    // Despite its name, _DateMin holds the DTime of the newest erhistset row, and it is only
+    // checked for emptiness. _DateMax holds the oldest one.
+    var _DateMin = _GetDateLast(open_connection, "erhistset");
+    if (_DateMin == "")
+      return -1;
+    var _DateMax = _GetDateMinPeriod(open_connection, "erhistset");
+    if (_DateMax == "")
+      return -1;
+
+    string tablename = "params";
+    // The subquery without LIMIT gives the first row SQLite returns, which with ORDER BY ID DESC
+    // is the newest snapshot at or before the oldest change.
+    sql = "SELECT * FROM {0} WHERE  ID =  (SELECT ID FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
+    sql = String.Format(sql, tablename, _DateMax);
+    row = G_sqlMaster.ReadOneRow(open_connection, sql);
+    if (row == null)
+      return -1;
+    if (row.Length <= 1)
+      return -1;
+
+    var _DateTimeMax = row[1];
+
+    // Returns one past the highest erhistset ID whose DTime is not later than the snapshot time.
+    // It is 0 when nothing matches and -1 only when parsing fails.
+    var _idParams = _GetIdByDate(open_connection, "erhistset", _DateTimeMax, _DateTimeMax);
+    if (_idParams < 0)
+      return -1;
+
+    fields_name = G_sqlMaster.ReadFieldsName(open_connection, "erhist");
+    if (fields_name == null)
+      return -1;
+    if (fields_name.Length == 0)
+      return -1;
+
+    // The seed row gets ID 0, and later rows are numbered 1, 2, … by transaction_units_count.
+    row[0] = "0";
+    // The seed row is inserted outside the transaction opened below, so it stays even if a later
+    // step fails.
+    _InsertRow(open_connection, "erhist", row);
+
+    sql = String.Format("SELECT * FROM {0} WHERE ID>={1} ORDER BY ID ASC;", "erhistset", _idParams);
+    var cmd = new SQLiteCommand(sql, open_connection);
+
+    sourse_reader = cmd.ExecuteReader();
+    cmd.CommandText = sql;
+
+    transaction_units_count = 1;
+    var transaction = open_connection.BeginTransaction();
+    SQLiteCommand command = open_connection.CreateCommand();
+    command.Transaction = transaction;
+
+    // An early return -1 leaves the reader open and the transaction uncommitted, and the rows
+    // inserted so far are not committed.
+    if (sourse_reader.Read())
+    {
+      do
+      {
+        string field_name = "p" + sourse_reader["ParNum"];
+        // Column 1 is taken to be DTime. The row array is changed in place, so each inserted row
+        // carries all earlier changes forward.
+        if (_UpdateRow(ref fields_name, ref row, field_name, sourse_reader["NewPar"].ToString(), 1, sourse_reader["DTime"].ToString(), transaction_units_count) != 0)
+          return -1;
+
+        if (_InsertRow(command, "erhist", row) != 0)
+          return -1;
+
+        transaction_units_count++;
+      }
+      while (sourse_reader.Read());
+    }
+
+    sourse_reader.Close();
+    transaction.Commit();
+    return 0;
+  }
+
+  public int _deleteFirstRow(SQLiteConnection openconnection)
+  {
+    try
+    {
+      // Only the row with the lowest ID is deleted, one per call.
+      var sql = "DELETE FROM erhist WHERE ID = (SELECT MIN(ID) FROM erhist);";
+      SQLiteCommand command = new SQLiteCommand("BEGIN", openconnection);
+      command.ExecuteNonQuery();
+      command.CommandText = sql;
+      command.ExecuteNonQuery();
+      command.CommandText = "COMMIT";
+      command.ExecuteNonQuery();
+    }
+    catch (Exception)
+    {
+      return -1;
+    }
+    return 0;
+  }
+
+  /// <summary>
+  /// Returns the lowest erhistset ID when there are fewer than 200 rows. Otherwise it returns the
+  /// highest ID minus 200, for example max 950 gives 750.
+  /// </summary>
+  private int PointIDReturn(SQLiteConnection connection)
+  {
+    string[] str;
+    int num1;
+    int num2;
+    uint num3;
+    SqlMaster sqlMaster = new SqlMaster(G_tracelog);
+    num3 = 0;
+    IDisposable dw;
+
+    {
+      string si;
+      uint val1, min;
+      val1 = 0;
+      min = uint.MaxValue;
+      si = "ID";
+      // This result is used only for its length, and loc3 is never read.
+      string[] loc3 = new string[sqlMaster.ReadField(connection, "erhistset", si, si, "ASC").Length];
+      string fName = "ID";
+      str = sqlMaster.ReadField(connection, "erhistset", fName, fName, "ASC");
+      num1 = str.Length;
+
+      if (num1 < 200)
+      {
+        num2 = 0;
+        if (0 < num1)
+        {
+          do
+          {
+            if ((uint)Convert.ToInt32(str[num2]) < min)
+              min = (uint)Convert.ToInt32(str[num2]);
+            ++num2;
+          }
+          while (num2 < str.Length);
+        }
+        val1 = min;
+      }
+      else
+      {
+        num2 = 0;
+        if (0 < num1)
+        {
+          do
+          {
+            if ((uint)Convert.ToInt32(str[num2]) > num3)
+              num3 = (uint)Convert.ToInt32(str[num2]);
+            ++num2;
+          }
+          while (num2 < str.Length);
+        }
+        // This is unsigned arithmetic, so a maximum below 200 wraps around and then becomes
+        // negative when cast to int.
+        val1 = num3 - 200;
+      }
+
+      dw = sqlMaster as IDisposable;
+      if (dw != null)
+        dw.Dispose();
+      return (int)val1;
+    }
+  }
+
+  private string TimePointReturn(SQLiteConnection connection, int begin_point)
+  {
+    SQLiteDataReader reader;
+    int num1 = begin_point;
+
+    reader = new SQLiteCommand("SELECT erhistset.DTime FROM erhistset WHERE erhistset.ID = " + num1, connection).ExecuteReader();
+    reader.Read();
+    string temp_str = reader[0].ToString();
+    reader.Close();
+    return temp_str;
+  }
+
+  /// <summary>
+  /// Returns the array index of the last params DTime that is not later than the erhistset point.
+  /// The index is then used as params.ID, which assumes IDs match row positions. If no DTime
+  /// qualifies, the result is 0.
+  /// </summary>
+  private int IDParamsReturn(SQLiteConnection connection)
+  {
+    int j, num3 = default(int);
+    string[] polotennce_dala;
+    SqlMaster sqlMaster;
+    SQLiteDataReader reader;
+    IDisposable dw;
+
+    int num1, num6;
+    DateTime dtErhist, dtParams;
+    dtErhist = default(DateTime);
+    dtParams = default(DateTime);
+    sqlMaster = new SqlMaster(G_tracelog);
+
+    num1 = PointIDReturn(connection);
+    dtErhist = DateTime.Parse(TimePointReturn(connection, num1));
+    var resu = sqlMaster.ReadField(connection, "params", "DTime");
+    string[] parvals = new string[resu.Length];
+    string filename = "DTime";
+    polotennce_dala = sqlMaster.ReadField(connection, "params", filename);
+    int length = polotennce_dala.Length;
+
+    j = 0;
+    if (0 < length)
+    {
+      do
+      {
+        if (DateTime.Parse(polotennce_dala[j].ToString()) <= dtErhist)
+        {
+          num3 = j;
+        }
+        ++j;
+      }
+      while (j < polotennce_dala.Length);
+    }
+    dw = sqlMaster as IDisposable;
+    if (dw != null)
+      dw.Dispose();
+    num6 = num3;
+    // The value read here is discarded, so the query only has to succeed.
+    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
+    reader.Read();
+    reader[0].ToString();
+    reader.Close();
+    return num3;
+  }
+
+  /// <summary>
+  /// Builds a quoted INSERT that puts 0 in the first column. Values are concatenated, not
+  /// parameterized, so a quote inside a value breaks the statement.
+  /// </summary>
+  private string GetSqlInsertForErhist(string tablename, string[] values)
+  {
+    string str1;
+    int num;
+
+    str1 = "INSERT INTO " + tablename + " VALUES ('";
+    num = 0;
+    if (0 < values.Length - 1)
+    {
+      do
+      {
+        if (num == 0)
+        {
+          str1 = str1 + 0 + "','";
+        }
+        else
+        {
+          str1 = str1 + values[num] + "','";
+        }
+        ++num;
+      }
+      while (num < values.Length - 1);
+    }
+    return str1 + values[values.Length - 1] + "');";
+  }
+
+  /// <summary>
+  /// Returns "(" followed by the last erhist row's values, without its ID: DTime is quoted and the
+  /// rest are left bare. Together with NextLineErhist's column list, this inserts a copy that gets
+  /// a new ID.
+  /// </summary>
+  private string LastLineErhist(SQLiteConnection connection)
+  {
+    string temp_s;
+    string[] obj;
+    int i;
+    SQLiteDataReader reader;
+    IDisposable dw;
+    SqlMaster sqlMaster = new SqlMaster(G_tracelog);
+
+    // The result is unused, but the call still runs its queries and can throw.
+    int num1 = IDParamsReturn(connection);
+
+    reader = new SQLiteCommand("SELECT* FROM erhist WHERE erhist.ID = (SELECT MAX(id) FROM erhist)", connection).ExecuteReader();
+    reader.Read();
+    obj = new string[reader.FieldCount];
+    for (i = 0; i < obj.Length; ++i)
+      obj[i] = reader[i].ToString();
+    reader.Close();
+    temp_s = "";
+    for (i = 0; i < obj.Length - 1; ++i)
+    {
+      if (i == 0)
+      {
+        temp_s = temp_s + "(";
+      }
+      else if (i == 1)
+      {
+        temp_s = temp_s + "'" + obj[1] + "', ";
+      }
+      else
+      {
+        temp_s = temp_s + obj[i] + ",";
+      }
+    }
+    temp_s = temp_s + obj[obj.Length - 1] + ");";
+    dw = sqlMaster as IDisposable;
+    if (dw != null)
+      dw.Dispose();
+    return temp_s;
+  }
+
+  private int NextLineErhist(SQLiteConnection connection)
+  {
+    string temp_s0;
+    string[] obj;
+    int i, max;
+    SQLiteDataReader reader;
+    SQLiteCommand command;
+    IDisposable dw;
+    SqlMaster sqlMaster = new SqlMaster(G_tracelog);
+    string temp_s, temp_s2;
+    string[] temp_obj2 = null;
+
+    // Column names come from table_info, whose column 1 is the name. Column 0 is skipped so that
+    // SQLite assigns the ID.
+    command = new SQLiteCommand("PRAGMA table_info(erhist);", connection);
+    reader = command.ExecuteReader();
+
+    obj = new string[0];
+    i = 0;
+    if (reader.Read())
+    {
+      do
+      {
+        Array.Resize(ref obj, i + 1);
+        obj[i] = reader[1].ToString();
+        ++i;
+      }
+      while (reader.Read());
+    }
+    reader.Close();
+
+    i = 0;
+    temp_s0 = "";
+
+    if (0 < obj.Length - 1)
+    {
+      do
+      {
+        if (i == 0)
+        {
+          temp_s0 = temp_s0 + "(";
+        }
+        else
+        {
+          temp_s0 = temp_s0 + obj[i] + ",";
+        }
+        ++i;
+      }
+      while (i < obj.Length - 1);
+    }
+    temp_s2 = temp_s0;
+    temp_obj2 = obj;
+    // Needs at least one column. The last name closes the list without a trailing comma.
+    temp_s0 = temp_s2 + temp_obj2[temp_obj2.Length - 1] + ")";
+
+    temp_s = "INSERT INTO erhist " + temp_s0 + " VALUES " +
+      LastLineErhist(connection);
+    command.CommandText = temp_s;
+    command.ExecuteNonQuery();
+
+    dw = sqlMaster as IDisposable;
+    if (dw != null)
+      dw.Dispose();
+    return 0;
+  }
+
+  /// <summary>
+  /// Same lookup as IDParamsReturn, but it returns the chosen snapshot's DTime in ticks.
+  /// </summary>
+  private long DTParamsReturn(SQLiteConnection connection)
+  {
+    int j, num3 = default(int);
+    string[] polotennce_dala;
+    SqlMaster sqlMaster;
+    SQLiteDataReader reader;
+    IDisposable dw;
+
+    int num1, num6;
+    DateTime dtErhist, dtParams;
+    dtErhist = default(DateTime);
+    dtParams = default(DateTime);
+    sqlMaster = new SqlMaster(G_tracelog);
+
+    num1 = PointIDReturn(connection);
+    dtErhist = DateTime.Parse(TimePointReturn(connection, num1));
+    var resu = sqlMaster.ReadField(connection, "params", "DTime");
+    string[] parvals = new string[resu.Length];
+    string filename = "DTime";
+    polotennce_dala = sqlMaster.ReadField(connection, "params", filename);
+    int length = polotennce_dala.Length;
+
+    j = 0;
+    if (0 < length)
+    {
+      do
+      {
+        if (DateTime.Parse(polotennce_dala[j].ToString()) <= dtErhist)
+        {
+          num3 = j;
+        }
+        ++j;
+      }
+      while (j < polotennce_dala.Length);
+    }
+    dw = sqlMaster as IDisposable;
+    if (dw != null)
+      dw.Dispose();
+    num6 = num3;
+    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
+    reader.Read();
+    dtParams = DateTime.Parse(reader[0].ToString());
+    reader.Close();
+    return dtParams.Ticks;
+  }
+
+  private string _GetDateLast(SQLiteConnection openconnection, string tablename)
+  {
+    string[] values;
+    string condition = "id=(SELECT MAX(ID) From {0} WHERE 1)";
+    condition = String.Format(condition, tablename);
+
+    values = G_sqlMaster.ReadField(openconnection, tablename, "DTime", condition);
+    if (values == null)
+      return "";
+    if (values.Length == 0)
+      return "";
+
+    return values[0];
+  }
+
+  /// <summary>
+  /// Gives the DTime of the row countPoints IDs below the newest, or "" when no such ID exists.
+  /// </summary>
+  private string _GetDateMinPeriod(SQLiteConnection openconnection, string tablename, int countPoints)
+  {
+    string[] values;
+    string condition = "id= (SELECT MAX(ID)-{1} From {0} WHERE 1)";
+    condition = String.Format(condition, tablename, countPoints);
+    values = G_sqlMaster.ReadField(openconnection, tablename, "DTime", condition);
+    if (values == null)
+      return "";
+    if (values.Length == 0)
+      return "";
+    return values[0];
+  }
+
+  private string _GetDateMinPeriod(SQLiteConnection openconnection, string tablename)
+  {
+    string[] values;
+    string condition = "id= (SELECT MIN(ID) From {0} WHERE 1)";
+    condition = String.Format(condition, tablename);
+    values = G_sqlMaster.ReadField(openconnection, tablename, "DTime", condition);
+    if (values == null)
+      return "";
+    if (values.Length == 0)
+      return "";
+    return values[0];
+  }
+
+  private string[] _GetRowNearDateMin(SQLiteConnection openconnection, string tablename, string _DateTime)
+  {
+    string sql = "SELECT * FROM {0} WHERE  ID =  (SELECT ID FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
+    sql = String.Format(sql, tablename, _DateTime);
+    return G_sqlMaster.ReadOneRow(openconnection, sql);
+  }
+
+  private int _GetIdByDate(SQLiteConnection openconnection, string tablename, string _DateTimeMin, string _DateTimeMax)
+  {
+    string[] values;
+    // Gives the ID that follows the last row at or before _DateTimeMin. The _DateTimeMax argument
+    // is ignored.
+    string condition = "ID =  (SELECT MAX(ID)+1 FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
+    condition = String.Format(condition, tablename, _DateTimeMin);
+    values = G_sqlMaster.ReadField(openconnection, tablename, "ID", condition);
+    if (values == null)
+      return 0;
+    if (values.Length == 0)
+      return 0;
+
+    var ts = -1;
+    try
+    {
+      ts = Convert.ToInt32(values[0].ToString());
+    }
+    catch (Exception ex)
+    {
+      G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 375, "_GetIdByDate()", ex.ToString());
+      return -1;
+    }
+    return ts;
+  }
+
+  private bool _IsValuePresent(ref string[] ary, string value)
+  {
+    string[] temp;
+    int j;
+    j = 0;
+    temp = ary;
+    if (0 < temp.Length)
+    {
+      do
+      {
+        if (temp[j] == value)
+        {
+          return true;
+        }
+        ++j;
+        temp = ary;
+      }
+      while (j < temp.Length);
+    }
+    return false;
+  }
+
+  private int _FindIDValue(ref string[] ary, string value)
+  {
+    int i;
+    string[] obj;
+    i = 0;
+    obj = ary;
+    if (0 < obj.Length)
+    {
+      do
+      {
+        if (obj[i] == value)
+        {
+          return i;
+        }
+        ++i;
+        obj = ary;
+      }
+      while (i < obj.Length);
+    }
+    return -1;
+  }
+
+  /// <summary>
+  /// Requires fields_name and row to be the same length. It returns -1 when field_name is not a
+  /// column, and then row is left unchanged.
+  /// </summary>
+  private int _UpdateRow(ref string[] fields_name, ref string[] row, string field_name, string field_value, int DTime_FieldID, string DTime, int new_id)
+  {
+    int i;
+    string[] obj;
+    int num;
+    obj = fields_name;
+    num = obj.Length;
+    if (num != row.Length)
+      return -1;
+    i = 0;
+    if (0 < num)
+    {
+      do
+      {
+        if (obj[i] == field_name)
+        {
+          break;
+        }
+        ++i;
+        obj = fields_name;
+      }
+      while (i < obj.Length);
+    }
+    if (i >= obj.Length)
+      return -1;
+
+    row[0] = new_id.ToString();
+    row[i] = field_value;
+    row[DTime_FieldID] = DTime;
+    return 0;
+  }
+
+  private int _InsertRow(SQLiteCommand command, string tablename, string[] row)
+  {
+    string sql = G_sqlMaster.GetSqlInsert(tablename, row);
+    try
+    {
+      command.CommandText = sql;
+      command.ExecuteNonQuery();
+    }
+    catch (Exception ex)
+    {
+      G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 443, "_InsertRow() sql=" + sql, ex.ToString());
+      return -1;
+    }
+    return 0;
+  }
+
+  private int _InsertRow(SQLiteConnection openconnection, string tablename, string[] row)
+  {
+    string sql = G_sqlMaster.GetSqlInsert(tablename, row);
+    try
+    {
+      G_sqlMaster.DoSQL(openconnection, sql);
+    }
+    catch (Exception ex)
+    {
+      G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 425, "_InsertRow() sql=" + sql, ex.ToString());
+      return -1;
+    }
+    return 0;
+  }
+
+  /// <summary>
+  /// Returns null when trim_count is greater than the length. An equal count gives an empty array.
+  /// </summary>
+  private string[] _TrimBegining(string[] source, int trim_count)
+  {
+    int i, n;
+    n = source.Length;
+    if (n < trim_count)
+    {
+      return null;
+    }
+
+    string[] res = new string[n - trim_count];
+    i = trim_count;
+
+    if (trim_count < n)
+    {
+      int j = 0;
+      do
+      {
+        res[j] = source[i];
+        i++;
+        j++;
+      } while (i < source.Length);
+    }
+    return res;
+  }
+}
