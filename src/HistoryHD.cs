@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data.SQLite;
 using System.Diagnostics;
 using Obvavan;
@@ -9,7 +10,7 @@ using System.IO;
 //
 // генератор SQL для SQlite
 //
-class HistoryHD
+class HistoryHD : Component
 {
     int G_size_block;
     int G_size_param;

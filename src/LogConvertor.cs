@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Data.SQLite;
 
@@ -7,7 +8,7 @@ using System.Xml;
 
 
 
-class LogConvertor
+class LogConvertor : Component
 {
     String[] xml_attribute;
     String[] attribute_name;

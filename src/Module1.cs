@@ -194,6 +194,8 @@ internal partial class Module1
                         string reportPath = htrMaker.MakeReportPath(sourcePath);
                         htrMaker.MakeReport(hisPath, htrMaker.G_aryWithSettings, reportPath);
                     }
+                    if (G_saveHisFlag == 1)
+                        File.Copy(hisPath, Path.ChangeExtension(sourcePath, ".his"), true);
                     Console.WriteLine("\nГотово.");
                     deleteTempFileForImport(attributes.sTempPath);
                     return 0;
@@ -457,7 +459,7 @@ internal partial class Module1
 
     internal static string tempPathForImport()
     {
-        return Path.GetTempPath() + "temp_htr2ois\\";
+        return Path.GetTempPath() + "temp_htr2ois" + Path.DirectorySeparatorChar;
     }
 
     internal static void createTempFolderForImport(string _path)
