@@ -46,17 +46,21 @@ class Decryptor
                        
             // converter has already been disposed by the using block, yet its import methods are
             // still called on it afterwards.
-            SQLiteConnection connection = new SQLiteConnection("Data Source=" + dbPath + "; Version=3;");
-            connection.Open();
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + dbPath + "; Version=3;"))
+            {
+                connection.Open();
 
-            string his_file = Path.ChangeExtension(xml_file, ".parhist");
-            string set_file = Path.ChangeExtension(xml_file, ".sethist");
+                string his_file = Path.ChangeExtension(xml_file, ".parhist");
+                string set_file = Path.ChangeExtension(xml_file, ".sethist");
 
-            // The import results are not checked; Decrypt returns 0 even if both imports fail.
-            int resImParh = converter.ImportParhist(his_file, connection);
-            int resImSeth = converter.ImportSethist(set_file, connection);
+                // Both imports run; Decrypt fails when either of them does.
+                int resImParh = converter.ImportParhist(his_file, connection);
+                int resImSeth = converter.ImportSethist(set_file, connection);
 
-            connection.Close();
+                connection.Close();
+                if (resImParh != 0 || resImSeth != 0)
+                    return -1;
+            }
         }
         catch (Exception ex)
         {

@@ -78,9 +78,10 @@ internal class ErhistMaster
     new SqlMaster(G_tracelog);
 
     string sql = "SELECT * FROM erhistset";
+    SQLiteDataReader reader = null;
     try
     {
-      var reader = new SQLiteCommand(sql, connection).ExecuteReader();
+      reader = new SQLiteCommand(sql, connection).ExecuteReader();
       var comand = new SQLiteCommand("BEGIN", connection);
       comand.ExecuteNonQuery();
       while (reader.Read())
@@ -103,15 +104,16 @@ internal class ErhistMaster
           comand.Parameters.AddWithValue("@value", reader[3]);
           try
           {
-            // A failed update is ignored, so the duplicated row stays unchanged and the loop moves
-            // on to the next change.
             comand.ExecuteNonQuery();
           }
           catch (Exception)
           {
+            // A failed update fails the whole run below, which rolls back the duplicated rows.
+            throw;
           }
         }
       }
+      reader.Close();
       // Parameters are cleared so that COMMIT runs without leftover bindings.
       comand.Parameters.Clear();
       comand.CommandText = "COMMIT";
@@ -119,6 +121,10 @@ internal class ErhistMaster
     }
     catch (Exception ex)
     {
+      if (reader != null)
+        reader.Close();
+      if (!connection.AutoCommit)
+        new SQLiteCommand("ROLLBACK", connection).ExecuteNonQuery();
       G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 293, "UpdateLine()", ex.ToString());
       return -1;
     }
@@ -187,8 +193,7 @@ internal class ErhistMaster
     SQLiteCommand command = open_connection.CreateCommand();
     command.Transaction = transaction;
 
-    // An early return -1 leaves the reader open and the transaction uncommitted, and the rows
-    // inserted so far are not committed.
+    // An early return -1 closes the reader and rolls back the rows inserted so far.
     if (sourse_reader.Read())
     {
       do
@@ -197,10 +202,18 @@ internal class ErhistMaster
         // Column 1 is taken to be DTime. The row array is changed in place, so each inserted row
         // carries all earlier changes forward.
         if (_UpdateRow(ref fields_name, ref row, field_name, sourse_reader["NewPar"].ToString(), 1, sourse_reader["DTime"].ToString(), transaction_units_count) != 0)
+        {
+          sourse_reader.Close();
+          transaction.Rollback();
           return -1;
+        }
 
         if (_InsertRow(command, "erhist", row) != 0)
+        {
+          sourse_reader.Close();
+          transaction.Rollback();
           return -1;
+        }
 
         transaction_units_count++;
       }
@@ -227,6 +240,8 @@ internal class ErhistMaster
     }
     catch (Exception)
     {
+      if (!openconnection.AutoCommit)
+        new SQLiteCommand("ROLLBACK", openconnection).ExecuteNonQuery();
       return -1;
     }
     return 0;

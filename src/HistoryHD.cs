@@ -57,11 +57,11 @@ class HistoryHD : Component
 
         // The file length must be a whole number of blocks. A block is G_size_param * G_size_block
         // bytes, for example 4 * 50 = 200 bytes.
-        if (fromFileStream.Length % (G_size_param * G_size_block) != 0) return false;
+        bool valid = fromFileStream.Length % (G_size_param * G_size_block) == 0;
         
         fromFileStream.Close();
 
-        return true;
+        return valid;
     }
 
     /// <summary>
@@ -223,18 +223,27 @@ class HistoryHD : Component
 
         fromReader.Close();
         fromFileStream.Close();
-    }catch(Exception){
+    }catch(Exception e){
+        Trace.WriteLine(string.Format("{0}::{1} > {2} ", @"..\inc\HistoryHD.cpp", "MakeParams", e.ToString()));
+
         if (fromReader != null)
             fromReader.Close();
 
         if (fromFileStream != null)
             fromFileStream.Close();
 
+        // The rows of this import are rolled back, so the connection is left with no open
+        // transaction.
+        if (transaction != null && !open_connection.AutoCommit)
+        {
+            transaction.CommandText = "ROLLBACK";
+            transaction.ExecuteNonQuery();
+        }
+
         return -1;
     }
 
-   // COMMIT runs only on the success path. The early returns above and the catch leave the BEGIN
-   // transaction open on the connection.
+   // COMMIT runs only on the success path; the early return above comes before BEGIN.
    if ( transaction != null) {
         transaction.CommandText = "COMMIT";
         transaction.ExecuteNonQuery();
@@ -248,9 +257,8 @@ class HistoryHD : Component
             using (SQLiteConnection connection = new SQLiteConnection(String.Format(@"Data Source={0}; Version=3;", pathDB)))
             {
                 connection.Open();
-                // The return code of the inner call is ignored; only exceptions make this overload
-                // return -1.
-                MakeParams(binFilePath, connection, tableName, fieldsNames);
+                if (MakeParams(binFilePath, connection, tableName, fieldsNames) != 0)
+                    return -1;
                 connection.Close();
             }
         }catch(Exception e)
@@ -286,10 +294,14 @@ class HistoryHD : Component
 
         int degree_Index = 0;
 
+        SQLiteCommand transaction = null;
+        FileStream fromFileStream = null;
+        BinaryReader fromReader = null;
+
         try
         {
 
-            SQLiteCommand transaction = new SQLiteCommand("BEGIN", open_connection);
+            transaction = new SQLiteCommand("BEGIN", open_connection);
             transaction.ExecuteNonQuery();
 
             SqlMaster _sqlMaster = new SqlMaster(this.G_tracelog);
@@ -304,8 +316,8 @@ class HistoryHD : Component
             string sId = "";
 
 
-            FileStream fromFileStream = new FileStream(binFilePath, FileMode.Open);
-            BinaryReader fromReader = new BinaryReader(fromFileStream);
+            fromFileStream = new FileStream(binFilePath, FileMode.Open);
+            fromReader = new BinaryReader(fromFileStream);
 
             if (this.G_consider_the_degree)
             {
@@ -381,8 +393,6 @@ class HistoryHD : Component
                         degree_Index++;
                     }
 
-                    // The comma logic uses count, but a row filtered out below adds no value. A
-                    // skipped record after a non-empty pack can therefore leave a trailing comma.
                     if (count % G_sql_count == 0)
                     {
                         if (count != 0)
@@ -393,16 +403,14 @@ class HistoryHD : Component
                             packString = "";
                         }
                     }
-                    else
+
+                    // Only setting numbers in the range 0 to 2000 are stored; other records are
+                    // read and then dropped. A comma is added only before a stored row that
+                    // follows another in the pack.
+                    if (Convert.ToInt32(insertRow[3]) >= 0 && Convert.ToInt32(insertRow[3]) <= 2000)
                     {
                         if (count != 0)
                             packString += ",";
-                    }
-
-                    // Only setting numbers in the range 0 to 2000 are stored; other records are
-                    // read and then dropped.
-                    if (Convert.ToInt32(insertRow[3]) >= 0 && Convert.ToInt32(insertRow[3]) <= 2000)
-                    {
                         packString += this.MultiInsert(insertRow);
                         count++;
                     }
@@ -445,14 +453,11 @@ class HistoryHD : Component
                             packString = "";
                         }
                     }
-                    else
-                    {
-                        if (count != 0)
-                            packString += ",";
-                    }
 
                     if (Convert.ToInt32(insertRow[3]) >= 0 && Convert.ToInt32(insertRow[3]) <= 2000)
                     {
+                        if (count != 0)
+                            packString += ",";
                         packString += this.MultiInsert(insertRow);
                         count++;
                     }
@@ -478,6 +483,18 @@ class HistoryHD : Component
         }
         catch (Exception e)
         {
+            if (fromReader != null)
+                fromReader.Close();
+
+            if (fromFileStream != null)
+                fromFileStream.Close();
+
+            if (transaction != null && !open_connection.AutoCommit)
+            {
+                transaction.CommandText = "ROLLBACK";
+                transaction.ExecuteNonQuery();
+            }
+
             this.G_tracelog.trace_err(@"..\inc\HistoryHD.cpp", 485, "MakeSettings()", e.ToString());
             return -1;
         }
@@ -490,7 +507,8 @@ class HistoryHD : Component
             using (SQLiteConnection connection = new SQLiteConnection(String.Format(@"Data Source={0}; Version=3;", pathDB)))
             {
                 connection.Open();
-                MakeSettings(binFilePath, connection, tableName, fieldsNames);
+                if (MakeSettings(binFilePath, connection, tableName, fieldsNames) != 0)
+                    return -1;
                 connection.Close();
             }
         }
@@ -637,8 +655,7 @@ class HistoryHD : Component
             using (SQLiteConnection connection = new SQLiteConnection(String.Format(@"Data Source={0}; Version=3;", pathDB)))
             {
                 connection.Open();
-                // A failure here closes the connection and returns -1, unlike the other overloads,
-                // which ignore the inner result.
+                // A failure here closes the connection and returns -1, as in the other overloads.
                 if (MakeErhistset(binFilePath, connection, tableName, fieldsNames) != 0)
                 {
                     connection.Close();
@@ -771,6 +788,8 @@ class HistoryHD : Component
                 counter++;
             } while (reader.Read());    // считывание элементов
         }
+        reader.Close();
+        open_command.Dispose();
 
         return dgr;
     }
@@ -794,6 +813,8 @@ class HistoryHD : Component
 
             } while (reader.Read());    // считывание элементов
         }
+        reader.Close();
+        open_command.Dispose();
 
         return degreeById;
     }
@@ -807,6 +828,8 @@ class HistoryHD : Component
 
         if (reader.Read())
             count = Convert.ToInt32(reader[0]);
+        reader.Close();
+        sqliteCmd.Dispose();
 
         return count;
     }
@@ -821,6 +844,8 @@ class HistoryHD : Component
         // A missing constant row means no scaling.
         if (reader.Read())
             consider_the_degree = Convert.ToInt32(reader[0]) != 0 ? true : false;
+        reader.Close();
+        sqliteCmd.Dispose();
 
         return consider_the_degree;
     }

@@ -36,21 +36,29 @@ class LogConvertor : Component
 
 
         String connectString = "data source= " + pathDb;
-        SQLiteConnection connection = new SQLiteConnection("Data Source=" + pathDb + "; Version=3;");
-        connection.Open();
+        // The using block closes the connection, and rolls back the transaction, when the import
+        // throws.
+        using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + pathDb + "; Version=3;"))
+        {
+            connection.Open();
 
-        SQLiteCommand insert = new SQLiteCommand(connection);
-        SQLiteTransaction transaction = connection.BeginTransaction();
-        insert.Transaction = transaction;
-        Console.WriteLine("Создание таблиц");
+            SQLiteCommand insert = new SQLiteCommand(connection);
+            SQLiteTransaction transaction = connection.BeginTransaction();
+            insert.Transaction = transaction;
+            Console.WriteLine("Создание таблиц");
 
-        int result = AllDataToDb(pathXML, connection);
+            int result = AllDataToDb(pathXML, connection);
 
-        transaction.Commit();
-        connection.Close();
-        connection.Dispose();
+            // A failed block leaves no part of the import behind.
+            if (result == 0)
+                transaction.Commit();
+            else
+                transaction.Rollback();
+            connection.Close();
+            connection.Dispose();
 
-        return result;
+            return result;
+        }
     }
 
     public int AllDataToDb(String pathXML, SQLiteConnection connection)
@@ -167,7 +175,8 @@ class LogConvertor : Component
                     {
                         while (reader.Read() && reader.Name != blockName)
                         {
-                            if (reader.Name == "item")
+                            // An end tag or an item with no attributes holds no row.
+                            if (reader.Name == "item" && reader.AttributeCount > 0)
                             {
 
                                 String block = "", attribute = "", value = "",fields = "";
@@ -309,11 +318,12 @@ class LogConvertor : Component
         }
 
         int result = history.MakeErhistset(fileParhist, connection, table, ErhistSet_ary);
-        if (result != 0)
-            return -1;
 
         if (history != null)
             history.Dispose();
+
+        if (result != 0)
+            return -1;
 
         ErhistMaster erhistInterpreter =  new ErhistMaster(G_tracelog);
         if (erhistInterpreter.FillErhist(connection) == -1)
@@ -352,12 +362,12 @@ class LogConvertor : Component
         String[] Settings_ary = history.Settings_ary(connection, SethistWidth, fileParhist);
         history.Setup(SethistWidth, 4, 0, 0, 1, 477, 500, 501);
 
-        history.MakeSettings(fileParhist, connection, table, Settings_ary);
+        int result = history.MakeSettings(fileParhist, connection, table, Settings_ary);
 
         if (history != null)
             history.Dispose();
 
-        return 0;
+        return result;
     }
 
 }
