@@ -12,7 +12,7 @@ internal partial class Module1
     /// <summary>
     /// Entry point. Order of work: help/about switches, argument parsing, path and date checks,
     /// then one branch per source extension (.htr or .his). Negative return values are error codes;
-    /// 0 is also returned after an unhandled exception.
+    /// -1 is returned after an unhandled exception.
     /// </summary>
     internal static int main(string[] args)
     {
@@ -69,16 +69,17 @@ internal partial class Module1
                 return PathVerify(attributes.sReportPath);
             }
             // By this point a parsed -dt value has already been reformatted to "yyyy.MM.dd
-            // HH:mm:ss" by AttributeMaster, so this check sees that text, not the raw argument.
+            // HH:mm:ss" by AttributeMaster, so this check sees that text, not the raw argument. A
+            // value that did not parse is kept as given and fails here.
             if (DateVerify(attributes.sBeginTime) != 0 && attributes.sBeginTime != null)
             {
                 Console.WriteLine("\nОперация не выполнена: " + "не верный формат времени. Для дополнительной информации введите \"--help\"");
-                return PathVerify(attributes.sBeginTime);
+                return DateVerify(attributes.sBeginTime);
             }
             if (DateVerify(attributes.sEndTime) != 0 && attributes.sEndTime != null)
             {
                 Console.WriteLine("\nОперация не выполнена: " + "не верный формат времени. Для дополнительной информации введите \"--help\"");
-                return PathVerify(attributes.sBeginTime);
+                return DateVerify(attributes.sEndTime);
             }
 
             string sourcePath = attributes.sDbPath;
@@ -126,6 +127,7 @@ internal partial class Module1
                 if (process.ExitCode != 0)
                 {
                     Console.WriteLine("\nОперация не выполнена: " + "ошибка распаковки файла .htr ");
+                    process.Close();
                     return -4;
                 }
                 // Close frees the process resources; the same Process object is reused for the
@@ -144,8 +146,10 @@ internal partial class Module1
                 if (process.ExitCode != 0)
                 {
                     Console.WriteLine("\nОперация не выполнена: " + "ошибка распаковки файла .htr ");
+                    process.Close();
                     return -4;
                 }
+                process.Close();
 
                 // Takes the first .xml file in the temp folder; null or empty means nothing usable
                 // was unpacked, and the run returns -1 without a message.
@@ -200,9 +204,10 @@ internal partial class Module1
                     deleteTempFileForImport(attributes.sTempPath);
                     return 0;
                 }
-                // When the XML export fails, the temp folder is removed and execution falls
-                // through past the .his branch to the final return 0.
+                // When the XML export fails, the temp folder is removed and its error code is
+                // returned.
                 deleteTempFileForImport(attributes.sTempPath);
+                return htrMaker.G_errorCode;
             }
 
             if (attributes.sExtension == ".his")
@@ -238,7 +243,7 @@ internal partial class Module1
                     }
                     Console.WriteLine("\nГотово.");
                     // The ".his" extension stops DeleteTempFiles from deleting the user's source
-                    // database.
+                    // database and the user's files beside it.
                     DeleteTempFiles(sourcePath, ".his");
                     return 0;
                 }
@@ -255,6 +260,7 @@ internal partial class Module1
         catch (Exception)
         {
             Console.WriteLine("Что-то пошло не так.");
+            return -1;
         }
         return 0;
     }
@@ -292,10 +298,9 @@ internal partial class Module1
                     // 15:14:12" so DateTime.TryParse can read it.
                     attributes.sBeginTime = ARGS[next].Replace('_', ' ');
                     attributes.sBeginTime = attributes.sBeginTime.Replace('-', ':');
-                    DateTime.TryParse(attributes.sBeginTime, out beginTime);
-                    // If parsing fails, beginTime stays default(DateTime) and the string becomes
-                    // "0001.01.01 00:00:00" instead of staying invalid.
-                    attributes.sBeginTime = beginTime.ToString("yyyy.MM.dd HH:mm:ss");
+                    // If parsing fails, the string stays invalid, so main's date check refuses it.
+                    if (DateTime.TryParse(attributes.sBeginTime, out beginTime))
+                        attributes.sBeginTime = beginTime.ToString("yyyy.MM.dd HH:mm:ss");
                     current++;
                     next++;
                 }
@@ -303,8 +308,8 @@ internal partial class Module1
                 {
                     attributes.sEndTime = ARGS[next].Replace('_', ' ');
                     attributes.sEndTime = attributes.sEndTime.Replace('-', ':');
-                    DateTime.TryParse(attributes.sEndTime, out endTime);
-                    attributes.sEndTime = endTime.ToString("yyyy.MM.dd HH:mm:ss");
+                    if (DateTime.TryParse(attributes.sEndTime, out endTime))
+                        attributes.sEndTime = endTime.ToString("yyyy.MM.dd HH:mm:ss");
                     current++;
                     next++;
                 }
@@ -384,7 +389,9 @@ internal partial class Module1
             Path.GetDirectoryName(path) + "\\" + Path.GetFileNameWithoutExtension(path)
         };
 
-        for (int index = 0; index < files.Length; index++)
+        // The side files are unpacked ones only for archived input; beside a user's .his they are
+        // the user's own.
+        for (int index = 0; index < files.Length && file_ext != ".his"; index++)
         {
             if (File.Exists(files[index]))
                 File.Delete(files[index]);

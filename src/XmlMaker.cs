@@ -66,8 +66,9 @@ class XmlMaker
             SetListOfElements();
             string xmlFinalFileName = Path.GetFileName(xmlPath);
             // If settings failed with an extension other than .his or .htr, GetSettings returns 0
-            // but leaves the error code nonzero, so nothing runs.
-            if (settingsResult == 0)
+            // but leaves the error code nonzero, so nothing runs; nor does it when the element
+            // names could not be read.
+            if (settingsResult == 0 && G_errorCode == 0)
             SaveSchema();
         }
     }
@@ -216,18 +217,20 @@ class XmlMaker
         //закрытие ридера
         oilDataReader.Close();
 
-        // If no 'Version' entry exists, dict_num stays null and the column name becomes "p", so
-        // the query throws.
-        _sqlCmd.CommandText = "SELECT p" + dict_num + " FROM params " +
-                                                             "WHERE id = (SELECT MAX(id) FROM params);";
-        _sqlDataReader = _sqlCmd.ExecuteReader();
-        //сохраняем таблицу словаря
-        if (_sqlDataReader.Read())
+        // If no 'Version' entry exists, there is no version column to read and the version stays 0.
+        if (dict_num != null)
         {
-            result = Convert.ToInt64(_sqlDataReader[0]);
+            _sqlCmd.CommandText = "SELECT p" + dict_num + " FROM params " +
+                                                                 "WHERE id = (SELECT MAX(id) FROM params);";
+            _sqlDataReader = _sqlCmd.ExecuteReader();
+            //сохраняем таблицу словаря
+            if (_sqlDataReader.Read())
+            {
+                result = Convert.ToInt64(_sqlDataReader[0]);
+            }
+            //закрытие ридера
+            _sqlDataReader.Close();
         }
-        //закрытие ридера
-        _sqlDataReader.Close();
         _sqlConnection.Close();
 
         return result;
@@ -243,10 +246,11 @@ class XmlMaker
         SQLiteCommand _sqlCmd;
 
         string dict_num = null;
+        SQLiteConnection _sqlConnection = null;
 
         try
         {
-            var _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
+            _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
             _sqlConnection.Open();
 
 
@@ -267,8 +271,14 @@ class XmlMaker
                             $" WHERE Name = 'iPump';";
             _sqlCmd.CommandText = sql;
             _sqlCmd.ExecuteNonQuery();
+            _sqlConnection.Close();
         }
-        catch (Exception) { return; }
+        catch (Exception)
+        {
+            if (_sqlConnection != null)
+                _sqlConnection.Close();
+            return;
+        }
     }
 
 
@@ -459,9 +469,9 @@ class XmlMaker
             } while (reader.Read());
         }
 
-        // Removes the trailing comma. If there are no dic = 1 rows the string is empty and Remove
-        // throws.
-        iPumpnames = iPumpnames.Remove(iPumpnames.Length - 1);
+        // Removes the trailing comma. With no dic = 1 rows the list stays empty.
+        if (iPumpnames != "")
+            iPumpnames = iPumpnames.Remove(iPumpnames.Length - 1);
 
         _sqlConnection.Close();
         return iPumpnames;
@@ -484,7 +494,8 @@ class XmlMaker
 
         // The column order here must match G_ListOfElements after the settings attributes, because
         // data columns are read by position.
-        string sql_line = "SELECT DTime ," + GetParams() + "  FROM params";
+        string iPumpnames = GetParams();
+        string sql_line = "SELECT DTime" + (iPumpnames != "" ? " ," + iPumpnames : "") + "  FROM params";
         if (G_beginTime != null || G_endTime != null)
         {
             sql_line += makeСondition();
@@ -609,6 +620,7 @@ class XmlMaker
     /// </summary>
     private int SetListOfElements()
     {
+        SQLiteConnection _sqlConnection = null;
         try
         {
             // список значений из таблицы oilinfosystem
@@ -616,7 +628,7 @@ class XmlMaker
             string sql_query = "SELECT Name FROM oilinfosystem;";
             int i_count = 0;
 
-            var _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
+            _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
             _sqlConnection.Open();
 
             SQLiteDataReader _sqlDataReader;
@@ -654,6 +666,8 @@ class XmlMaker
         }
         catch (Exception)
         {
+            if (_sqlConnection != null)
+                _sqlConnection.Close();
             // Console.ReadKey blocks until a key is pressed, so this path needs an interactive
             // console.
             Console.WriteLine("\n" + "Операция не выполнена: " + "несовместимая версия his-файла ");
@@ -668,7 +682,8 @@ class XmlMaker
     /// </summary>
     private int GetSettings()
     {
-        SQLiteDataReader _sqlDataReader;
+        SQLiteDataReader _sqlDataReader = null;
+        SQLiteConnection _sqlConnection = null;
         // значение запроса к БД
         string query = null;
         // кол-во элементов в массиве
@@ -682,7 +697,7 @@ class XmlMaker
             G_aryWithSettingsNames = new string[0];
 
 
-            var _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
+            _sqlConnection = new SQLiteConnection(string.Format("Data Source = {0}; Version = 3", G_dbPath));
             _sqlConnection.Open();
 
             // id_dictionary в текстовом формате
@@ -736,6 +751,10 @@ class XmlMaker
         }
         catch (Exception)
         {
+            if (_sqlDataReader != null)
+                _sqlDataReader.Close();
+            if (_sqlConnection != null)
+                _sqlConnection.Close();
             if (G_extension == ".his")
             {
                 Console.WriteLine("\n" + "Операция не выполнена: " + "несовместимая версия his-файла ");

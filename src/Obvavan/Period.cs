@@ -130,13 +130,16 @@ namespace Obvavan
       return true;
     }
 
+    /// <summary>
+    /// A negative span, as after a stop before the start, is shown with a minus sign.
+    /// </summary>
     private string _OnlyTime(TimeSpan ts)
     {
       DateTime dT1;
       dT1 = new DateTime(0);
 
-      dT1 += ts;
-      return dT1.ToLongTimeString();
+      dT1 += ts.Duration();
+      return (ts < TimeSpan.Zero ? "-" : "") + dT1.ToLongTimeString();
     }
 
     private string _OnlyTime(DateTime dt)
@@ -285,9 +288,9 @@ namespace Obvavan
       DateTime dT3 = new DateTime(0);
 
       TimeSpan stop = Stop();
-      dT1 = dT3 + stop;
+      dT1 = dT3 + stop.Duration();
       dT2 = dT1;
-      return _OnlyTime(dT1);
+      return (stop < TimeSpan.Zero ? "-" : "") + _OnlyTime(dT1);
     }
 
     public TimeSpan Stop()
@@ -346,9 +349,7 @@ namespace Obvavan
       if (!ValidDateTime(dt))
         return -1;
       DateTime dT1 = Convert.ToDateTime(dt);
-      // The range check result is discarded, so this returns 0 even when the stop was rejected.
-      SetUserAbsStop(dT1);
-      return 0;
+      return SetUserAbsStop(dT1);
     }
 
     /// <summary>
@@ -377,9 +378,7 @@ namespace Obvavan
       if (!ValidDateTime(dt))
         return -1;
       DateTime dT1 = Convert.ToDateTime(dt);
-      // This returns 0 even when SetUserStart rejected the value.
-      SetUserStart(dT1);
-      return 0;
+      return SetUserStart(dT1);
     }
 
     public int SetUserStop(DateTime dt)
@@ -404,8 +403,7 @@ namespace Obvavan
       if (!ValidDateTime(dt))
         return -1;
       DateTime dT1 = Convert.ToDateTime(dt);
-      SetUserStop(dT1);
-      return 0;
+      return SetUserStop(dT1);
     }
 
     public string UserAbsStartStr()
