@@ -123,7 +123,8 @@ class ReadSqlite
         cmd.Dispose();
         connection.Dispose();
 
-        for (int j = 0; j < fieldsName.Length; j++)
+        // A table with fewer columns names only the columns it has.
+        for (int j = 0; j < fieldsName.Length && j < G_grid.ColumnCount; j++)
         {
             G_grid.Columns[j].Name = fieldsName[j];
         }
@@ -205,11 +206,12 @@ class ReadSqlite
         {
             adapter.Fill(dataTable);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             connection.Close();
             connection.Dispose();
-            return dataTable;
+            // The caller tells a failed query from an empty result by the exception.
+            throw;
         }
         connection.Close();
         connection.Dispose();

@@ -76,14 +76,16 @@ internal class SqlMaster
     public void DoSQL(String database, String sql)
     {
         // Opens its own connection for this single statement. Exceptions from Open or
-        // ExecuteNonQuery are not caught here.
-        SQLiteConnection connection = new SQLiteConnection(
-            string.Format("Data Source={0}; Version=3;", database));
-        SQLiteCommand command = new SQLiteCommand(sql, connection);
-        connection.Open();
-        command.ExecuteNonQuery();
-        connection.Close();
-        if (connection != null) connection.Dispose();
+        // ExecuteNonQuery are not caught here; the using blocks release both objects.
+        using (SQLiteConnection connection = new SQLiteConnection(
+            string.Format("Data Source={0}; Version=3;", database)))
+        using (SQLiteCommand command = new SQLiteCommand(sql, connection))
+        {
+            connection.Open();
+            command.ExecuteNonQuery();
+            connection.Close();
+            if (connection != null) connection.Dispose();
+        }
     }
     public int CreateTableDictionary(SQLiteConnection connection)
     {
@@ -333,6 +335,9 @@ internal class SqlMaster
             string constsql = "DROP TABLE $table";
             for (int i = 0; i < l.Length; ++i)
             {
+                // SQLite's own tables, such as sqlite_sequence, cannot be dropped.
+                if (l[i].StartsWith("sqlite_"))
+                    continue;
                 // Names are put into the statement as they are, without quoting.
                 scmd = constsql.Replace("$table", l[i]);
                 command.CommandText = scmd;
