@@ -21,8 +21,8 @@ internal class ErhistMaster
   {
     int i;
     string[] ary;
-    SQLiteDataReader reader;
-    SQLiteCommand sqlite_cmd1;
+    SQLiteDataReader reader = null;
+    SQLiteCommand sqlite_cmd1 = null;
     string ss;
     IDisposable dw;
     SqlMaster sql_eh = new SqlMaster(G_tracelog);
@@ -37,7 +37,7 @@ internal class ErhistMaster
       sqlite_cmd1 = new SQLiteCommand(ss, connection);
       reader = sqlite_cmd1.ExecuteReader();
       // Read() is not checked. If no params row has this ID, reader[i] throws, and the catch
-      // returns -1.
+      // closes the reader, disposes the command and returns -1.
       reader.Read();
       ary = new string[reader.FieldCount];
       for (i = 0; i < ary.Length; ++i)
@@ -67,6 +67,10 @@ internal class ErhistMaster
     }
     catch (Exception ex)
     {
+      if (reader != null)
+        reader.Close();
+      if (sqlite_cmd1 != null)
+        sqlite_cmd1.Dispose();
       G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 156, "FirstLineErhist()", ex.ToString());
       return -1;
     }
@@ -179,8 +183,9 @@ internal class ErhistMaster
     // The seed row gets ID 0, and later rows are numbered 1, 2, … by transaction_units_count.
     row[0] = "0";
     // The seed row is inserted outside the transaction opened below, so it stays even if a later
-    // step fails.
-    _InsertRow(open_connection, "erhist", row);
+    // step fails. A failed insert fails the run.
+    if (_InsertRow(open_connection, "erhist", row) != 0)
+      return -1;
 
     sql = String.Format("SELECT * FROM {0} WHERE ID>={1} ORDER BY ID ASC;", "erhistset", _idParams);
     var cmd = new SQLiteCommand(sql, open_connection);
@@ -371,9 +376,15 @@ internal class ErhistMaster
     num6 = num3;
     // The value read here is discarded, so the query only has to succeed.
     reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
-    reader.Read();
-    reader[0].ToString();
-    reader.Close();
+    try
+    {
+      reader.Read();
+      reader[0].ToString();
+    }
+    finally
+    {
+      reader.Close();
+    }
     return num3;
   }
 
@@ -562,9 +573,15 @@ internal class ErhistMaster
       dw.Dispose();
     num6 = num3;
     reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
-    reader.Read();
-    dtParams = DateTime.Parse(reader[0].ToString());
-    reader.Close();
+    try
+    {
+      reader.Read();
+      dtParams = DateTime.Parse(reader[0].ToString());
+    }
+    finally
+    {
+      reader.Close();
+    }
     return dtParams.Ticks;
   }
 
