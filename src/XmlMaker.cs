@@ -64,7 +64,6 @@ class XmlMaker
         if (G_errorCode == 0)
         {
             SetListOfElements();
-            string xmlFinalFileName = Path.GetFileName(xmlPath);
             // If settings failed with an extension other than .his or .htr, GetSettings returns 0
             // but leaves the error code nonzero, so nothing runs; nor does it when the element
             // names could not be read.
@@ -81,13 +80,13 @@ class XmlMaker
     public string PathWorker(string srcFile, string _sDbPath, int i)
     {
         string dir = Path.GetDirectoryName(srcFile);
-        string aboba = GetLastDate(_sDbPath);
+        string lastDate = GetLastDate(_sDbPath);
         // Spaces and colons are replaced so the timestamp is usable in a Windows file name. For
         // example, "2015-03-18 16:20:00" becomes "2015-03-18_16-20-00".
-        aboba = aboba.Replace(' ', '_');
-        aboba = aboba.Replace(':', '-');
+        lastDate = lastDate.Replace(' ', '_');
+        lastDate = lastDate.Replace(':', '-');
 
-        dir += "\\" + aboba;
+        dir += "\\" + lastDate;
         // The name ends with settings indexes 3, 2 and 0. For example, with 12, 7 and 345 the name
         // is "<date>_ЭПУ-ИТЦ_12-7-345.xml".
         dir += "_ЭПУ-ИТЦ_" + G_aryWithSettings[3];
@@ -104,11 +103,11 @@ class XmlMaker
         string dir = Path.GetDirectoryName(@out);
         // This overload takes the last date from the filtered query, so a date range changes the
         // file name.
-        string aboba = GetLastDate(_sDbPath, sql);
-        aboba = aboba.Replace(' ', '_');
-        aboba = aboba.Replace(':', '-');
+        string lastDate = GetLastDate(_sDbPath, sql);
+        lastDate = lastDate.Replace(' ', '_');
+        lastDate = lastDate.Replace(':', '-');
 
-        dir += "\\" + aboba;
+        dir += "\\" + lastDate;
         dir += "_ЭПУ-ИТЦ_" + G_aryWithSettings[3];
         dir += "-" + G_aryWithSettings[2];
         dir += "-";
@@ -122,11 +121,11 @@ class XmlMaker
     public string PathWorker(string _sDbPath)
     {
         string dir = Path.GetDirectoryName(_sDbPath);
-        string aboba = GetLastDate(_sDbPath);
-        aboba = aboba.Replace(' ', '_');
-        aboba = aboba.Replace(':', '-');
+        string lastDate = GetLastDate(_sDbPath);
+        lastDate = lastDate.Replace(' ', '_');
+        lastDate = lastDate.Replace(':', '-');
 
-        dir += "\\" + aboba;
+        dir += "\\" + lastDate;
         dir += "_ЭПУ-ИТЦ_" + G_aryWithSettings[3];
         dir += "-" + G_aryWithSettings[2];
         dir += "-";
@@ -410,7 +409,7 @@ class XmlMaker
     /// <summary>
     /// Создает условие
     /// </summary>
-    private string makeСondition()
+    private string makeCondition()
     {
         string condition = "";
         // Single quotes are doubled so the user's dates stay inside the SQL string literals.
@@ -482,7 +481,7 @@ class XmlMaker
     /// </summary>
     private void SaveSchema()
     {
-        int S_main = 0;
+        int settingsIndex = 0;
 
         // список aryWithSettings
         int[] dataArray = G_aryWithSettings;
@@ -498,7 +497,7 @@ class XmlMaker
         string sql_line = "SELECT DTime" + (iPumpnames != "" ? " ," + iPumpnames : "") + "  FROM params";
         if (G_beginTime != null || G_endTime != null)
         {
-            sql_line += makeСondition();
+            sql_line += makeCondition();
         }
 
         G_sqlMain = sql_line;
@@ -528,12 +527,12 @@ class XmlMaker
         _sqlDataReader = _sqlCommand.ExecuteReader();
         // The file is created with only an empty root so that XmlDocument can load it and append
         // rows. It is written in windows-1251.
-        XmlTextWriter textWritter = new XmlTextWriter(G_xmlPath, Encoding.GetEncoding("windows-1251"));
+        XmlTextWriter textWriter = new XmlTextWriter(G_xmlPath, Encoding.GetEncoding("windows-1251"));
 
-        textWritter.WriteStartDocument();
-        textWritter.WriteStartElement("data");
-        textWritter.WriteEndElement();
-        textWritter.Close();
+        textWriter.WriteStartDocument();
+        textWriter.WriteStartElement("data");
+        textWriter.WriteEndElement();
+        textWriter.Close();
 
         XmlDocument xDoc = new XmlDocument();
         xDoc.Load(G_xmlPath);
@@ -548,7 +547,7 @@ class XmlMaker
                 xDoc.DocumentElement.AppendChild(xNode);
                 // данные для создания атрибута (первый элемент массива)
                 // номер элемента для добавления атрибута
-                int ty = 0;
+                int readerColumn = 0;
                 int i = 0;
 
                 if (0 < G_ListOfElements.Length) { 
@@ -559,13 +558,13 @@ class XmlMaker
                         // для даты
                         if (i == 0)
                         {
-                            DateTime igor = new DateTime();
+                            DateTime readingTime = new DateTime();
                             // If the date cannot be parsed, TryParse gives DateTime.MinValue and
                             // the attribute becomes "01.01.0001 00:00:00".
-                            DateTime.TryParse(_sqlDataReader[0].ToString(), out igor);
-                            attr.Value = igor.ToString("dd.MM.yyyy HH:mm:ss");
+                            DateTime.TryParse(_sqlDataReader[0].ToString(), out readingTime);
+                            attr.Value = readingTime.ToString("dd.MM.yyyy HH:mm:ss");
                             xNode.Attributes.Append(attr);
-                            ty++;
+                            readerColumn++;
                         }
 
                         // для градусов
@@ -576,17 +575,17 @@ class XmlMaker
                                 string attrValue;
                                 // The fifth settings value is always written as "0" instead of its
                                 // stored value.
-                                if ((S_main) == 4)
+                                if (settingsIndex == 4)
                                 {
                                     attrValue = "0";
                                 }
                                 else
                                 {
-                                    attrValue = Convert.ToString(dataArray[S_main]).Replace(',', '.');
+                                    attrValue = Convert.ToString(dataArray[settingsIndex]).Replace(',', '.');
                                 }
                                 attr.Value = attrValue;
                                 xNode.Attributes.Append(attr);
-                                S_main++;
+                                settingsIndex++;
                             }
                         }
                         // для данных
@@ -594,10 +593,10 @@ class XmlMaker
                         {
                             if (i != 0)
                             {
-                                string attrValue = _sqlDataReader[ty].ToString();
-                                attr.Value = Convert.ToString(attrValue).Replace(',', '.');
+                                string attrValue = _sqlDataReader[readerColumn].ToString();
+                                attr.Value = attrValue.Replace(',', '.');
                                 xNode.Attributes.Append(attr);
-                                ty++;
+                                readerColumn++;
                             }
                         }
                         i++;
@@ -605,7 +604,7 @@ class XmlMaker
                 }
                 // Settings values are repeated on every row, so the index restarts for each
                 // object.
-                S_main = 0;
+                settingsIndex = 0;
             } while (_sqlDataReader.Read());
         }
         _sqlConnection.Close();
@@ -645,20 +644,17 @@ class XmlMaker
             _sqlDataReader.Close();
 
             //Слияние массивов
-            string[] q = new string[G_ListOfElements.Length + 1];
+            string[] elements = new string[G_ListOfElements.Length + 1];
             // "date" is placed first so that attribute 0 is the timestamp, followed by the
             // oilinfosystem names in table order.
-            q[0] = "date";
+            elements[0] = "date";
 
-            int fff = 0;
-            foreach (var i in G_ListOfElements)
+            int elementIndex = 0;
+            foreach (var name in G_ListOfElements)
             {
-                int j = ++fff;
-                q[j] = i;
+                elements[++elementIndex] = name;
             }
-            Array.Resize(ref G_ListOfElements, G_ListOfElements.Length + 1);
-            // q replaces the resized array, so the resize has no effect on the result.
-            G_ListOfElements = q;
+            G_ListOfElements = elements;
 
             _sqlConnection.Close();
 
