@@ -81,47 +81,35 @@ namespace Obvavan
     [SpecialName]
     public Period op_Assign(Period p)
     {
-      DateTime dT3;
-      DateTime dT2 = p.AbsStart();
-      G_Start = dT2;
+      G_Start = p.AbsStart();
       G_timer = p.IntervalSec();
-      dT3 = p.UserAbsStart();
-      G_UserStart = dT3;
-      dT3 = p.UserAbsStop();
-      G_UserStop = dT3;
+      G_UserStart = p.UserAbsStart();
+      G_UserStop = p.UserAbsStop();
       return this;
     }
 
     public void Copy(Period p)
     {
-      DateTime dT3;
-      DateTime dT2 = p.AbsStart();
-      G_Start = dT2;
+      G_Start = p.AbsStart();
       G_timer = p.IntervalSec();
-      dT3 = p.UserAbsStart();
-      G_UserStart = dT3;
-      dT3 = p.UserAbsStop();
-      G_UserStop = dT3;
+      G_UserStart = p.UserAbsStart();
+      G_UserStop = p.UserAbsStop();
     }
 
     private void _SetDefault()
     {
-      DateTime dT2, dT3;
       // Parsing uses the current culture.
-      DateTime dT1 = Convert.ToDateTime("2000-01-01 00:00:00");
-      SetAbsStart(dT1);
+      SetAbsStart(Convert.ToDateTime("2000-01-01 00:00:00"));
       G_timer = 0L;
-      dT2 = AbsStart();
-      G_UserStart = dT2;
-      dT3 = AbsStop();
-      G_UserStop = dT3;
+      G_UserStart = AbsStart();
+      G_UserStop = AbsStop();
     }
 
     private bool ValidDateTime(string value)
     {
       try
       {
-        DateTime dT1 = Convert.ToDateTime(value);
+        Convert.ToDateTime(value);
       }
       catch (Exception)
       {
@@ -135,11 +123,8 @@ namespace Obvavan
     /// </summary>
     private string _OnlyTime(TimeSpan ts)
     {
-      DateTime dT1;
-      dT1 = new DateTime(0);
-
-      dT1 += ts.Duration();
-      return (ts < TimeSpan.Zero ? "-" : "") + dT1.ToLongTimeString();
+      DateTime time = new DateTime(0) + ts.Duration();
+      return (ts < TimeSpan.Zero ? "-" : "") + time.ToLongTimeString();
     }
 
     private string _OnlyTime(DateTime dt)
@@ -149,11 +134,8 @@ namespace Obvavan
 
     private void _UpdateUserTime()
     {
-      DateTime dT3;
-      DateTime dT2 = AbsStart();
-      G_UserStart = dT2;
-      dT3 = AbsStop();
-      G_UserStop = dT3;
+      G_UserStart = AbsStart();
+      G_UserStop = AbsStop();
     }
 
     /// <summary>
@@ -162,12 +144,7 @@ namespace Obvavan
     /// </summary>
     private long _TimeSpanToSec(TimeSpan ts)
     {
-      int int32_1;
-      int num;
-      int int32_2 = ts.Days * 24;
-      num = (ts.Hours + int32_2) * 60;
-      int32_1 = (ts.Minutes + num) * 60;
-      return (ts.Seconds + int32_1);
+      return ((ts.Days * 24 + ts.Hours) * 60 + ts.Minutes) * 60 + ts.Seconds;
     }
 
     public void Clear()
@@ -191,8 +168,7 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      G_Start = dT1;
+      G_Start = Convert.ToDateTime(dt);
       _UpdateUserTime();
       return 0;
     }
@@ -203,12 +179,7 @@ namespace Obvavan
     /// </summary>
     public int SetAbsStop(DateTime dt)
     {
-      long num;
-      TimeSpan stop;
-      DateTime absStart = AbsStart();
-      stop = dt - absStart;
-      num = _TimeSpanToSec(stop);
-      SetIntervalSec(num);
+      SetIntervalSec(_TimeSpanToSec(dt - AbsStart()));
       return 0;
     }
 
@@ -216,8 +187,7 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      SetAbsStop(dT1);
+      SetAbsStop(Convert.ToDateTime(dt));
       return 0;
     }
 
@@ -260,8 +230,7 @@ namespace Obvavan
 
     public string AbsStopStr()
     {
-      DateTime dT1 = G_Start.AddSeconds(G_timer);
-      return dT1.ToString();
+      return G_Start.AddSeconds(G_timer).ToString();
     }
 
     public DateTime AbsStop()
@@ -276,21 +245,13 @@ namespace Obvavan
 
     public TimeSpan Start()
     {
-      TimeSpan result;
-      result = new TimeSpan(0, 0, 0);
-      return result;
+      return new TimeSpan(0, 0, 0);
     }
 
     public string StopStr()
     {
-      DateTime dT1;
-      DateTime dT2;
-      DateTime dT3 = new DateTime(0);
-
       TimeSpan stop = Stop();
-      dT1 = dT3 + stop.Duration();
-      dT2 = dT1;
-      return (stop < TimeSpan.Zero ? "-" : "") + _OnlyTime(dT1);
+      return (stop < TimeSpan.Zero ? "-" : "") + _OnlyTime(new DateTime(0) + stop.Duration());
     }
 
     public TimeSpan Stop()
@@ -300,12 +261,9 @@ namespace Obvavan
 
     public int SetUserAbsStart(DateTime dt)
     {
-      DateTime absStop;
-      DateTime absStart = AbsStart();
-      if (!(dt < absStart))
+      if (dt >= AbsStart())
       {
-        absStop = AbsStop();
-        if (!(dt > absStop))
+        if (dt <= AbsStop())
         {
           G_UserStart = dt;
           return 0;
@@ -318,26 +276,16 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      return SetUserAbsStart(dT1);
+      return SetUserAbsStart(Convert.ToDateTime(dt));
     }
 
-    /// <summary>
-    /// Convert.ToDateTime on a DateTime returns it unchanged.
-    /// </summary>
     public int SetUserAbsStop(DateTime dt)
     {
-      DateTime absStop;
-      DateTime dT2;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      DateTime dT3 = dT1;
-      dT2 = AbsStop();
-      if (!(dT1 > dT2))
+      if (dt <= AbsStop())
       {
-        absStop = AbsStart();
-        if (!(dT1 < absStop))
+        if (dt >= AbsStart())
         {
-          G_UserStop = dT3;
+          G_UserStop = dt;
           return 0;
         }
       }
@@ -348,8 +296,7 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      return SetUserAbsStop(dT1);
+      return SetUserAbsStop(Convert.ToDateTime(dt));
     }
 
     /// <summary>
@@ -358,18 +305,12 @@ namespace Obvavan
     /// </summary>
     public int SetUserStart(DateTime dt)
     {
-      int num;
-      DateTime dT2;
-      int int32_2;
-      int num2 = dt.Hour * 60;
-      int32_2 = (dt.Minute + num2) * 60;
-      num = dt.Second + int32_2;
-      if (num > G_timer)
+      int offset = (dt.Hour * 60 + dt.Minute) * 60 + dt.Second;
+      if (offset > G_timer)
       {
         return -1;
       }
-      dT2 = G_Start.AddSeconds(num);
-      G_UserStart = dT2;
+      G_UserStart = G_Start.AddSeconds(offset);
       return 0;
     }
 
@@ -377,24 +318,17 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      return SetUserStart(dT1);
+      return SetUserStart(Convert.ToDateTime(dt));
     }
 
     public int SetUserStop(DateTime dt)
     {
-      long num;
-      DateTime dT2;
-      int int32_1;
-      int num2 = dt.Hour * 60;
-      int32_1 = (dt.Minute + num2) * 60;
-      num = dt.Second + int32_1;
-      if (num > G_timer)
+      long offset = (dt.Hour * 60 + dt.Minute) * 60 + dt.Second;
+      if (offset > G_timer)
       {
         return -1;
       }
-      dT2 = G_Start.AddSeconds(num);
-      G_UserStop = dT2;
+      G_UserStop = G_Start.AddSeconds(offset);
       return 0;
     }
 
@@ -402,8 +336,7 @@ namespace Obvavan
     {
       if (!ValidDateTime(dt))
         return -1;
-      DateTime dT1 = Convert.ToDateTime(dt);
-      return SetUserStop(dT1);
+      return SetUserStop(Convert.ToDateTime(dt));
     }
 
     public string UserAbsStartStr()
@@ -428,8 +361,7 @@ namespace Obvavan
 
     public string UserStartStr()
     {
-      TimeSpan userStart = UserStart();
-      return _OnlyTime(userStart);
+      return _OnlyTime(UserStart());
     }
 
     public TimeSpan UserStart()
@@ -439,8 +371,7 @@ namespace Obvavan
 
     public string UserStopStr()
     {
-      TimeSpan userStop = UserStop();
-      return _OnlyTime(userStop);
+      return _OnlyTime(UserStop());
     }
 
     public TimeSpan UserStop()
@@ -450,14 +381,12 @@ namespace Obvavan
 
     public long UserTimerStartSec()
     {
-      TimeSpan userStart = UserStart();
-      return _TimeSpanToSec(userStart);
+      return _TimeSpanToSec(UserStart());
     }
 
     public long UserTimerStopSec()
     {
-      TimeSpan userStop = UserStop();
-      return _TimeSpanToSec(userStop);
+      return _TimeSpanToSec(UserStop());
     }
 
     public long UserIntervalSec()
@@ -472,18 +401,12 @@ namespace Obvavan
 
     public string SecToStrF(int sec)
     {
-      long num;
-      long num2;
-      long num5;
-      long num6;
       // Splits seconds into hours, minutes and seconds, for example 3725 gives 1, 2 and 5.
       // Negative input gives negative parts.
-      long num3 = sec / 3600;
-      num = sec;
-      num2 = (num - num3 * 3600L) / 60L;
-      num5 = num - (num3 * 60L + num2) * 60L;
-      num6 = num2;
-      return (num3.ToString() + " ч. " + num6.ToString() + " мин. " + num5.ToString() + " с.");
+      long hours = sec / 3600;
+      long minutes = (sec - hours * 3600L) / 60L;
+      long seconds = sec - (hours * 60L + minutes) * 60L;
+      return (hours.ToString() + " ч. " + minutes.ToString() + " мин. " + seconds.ToString() + " с.");
     }
 
     protected override void Dispose(bool disposing)
