@@ -22,20 +22,19 @@ internal class ErhistMaster
     int i;
     string[] ary;
     SQLiteDataReader reader = null;
-    SQLiteCommand sqlite_cmd1 = null;
-    string ss;
+    SQLiteCommand command = null;
+    string sql;
     IDisposable dw;
     SqlMaster sql_eh = new SqlMaster(G_tracelog);
 
     try
     {
-      SqlMaster sqlMaster;
       // Picks the params snapshot to seed from, chosen by comparing its DTime with the erhistset
       // point returned by PointIDReturn.
-      int num = IDParamsReturn(connection);
-      ss = "SELECT * FROM params WHERE params.ID = " + num;
-      sqlite_cmd1 = new SQLiteCommand(ss, connection);
-      reader = sqlite_cmd1.ExecuteReader();
+      int paramsID = IDParamsReturn(connection);
+      sql = "SELECT * FROM params WHERE params.ID = " + paramsID;
+      command = new SQLiteCommand(sql, connection);
+      reader = command.ExecuteReader();
       // Read() is not checked. If no params row has this ID, reader[i] throws, and the catch
       // closes the reader, disposes the command and returns -1.
       reader.Read();
@@ -44,23 +43,17 @@ internal class ErhistMaster
       {
         // Columns 2 through 5 are written as "0" and every other column is copied from the
         // snapshot. Column 0 is overwritten again in GetSqlInsertForErhist.
-        switch (i - 2)
+        if (i >= 2 && i <= 5)
         {
-          case 0:
-          case 1:
-          case 2:
-          case 3:
-            ary[i] = "0";
-            continue;
+          ary[i] = "0";
+          continue;
         }
         ary[i] = reader[i].ToString();
       }
       reader.Close();
-      ss = GetSqlInsertForErhist("erhist", ary);
-      sqlite_cmd1.CommandText = ss;
-      sqlite_cmd1.ExecuteNonQuery();
-      // sqlMaster is assigned but never read afterwards.
-      sqlMaster = sql_eh;
+      sql = GetSqlInsertForErhist("erhist", ary);
+      command.CommandText = sql;
+      command.ExecuteNonQuery();
       dw = sql_eh as IDisposable;
       if (dw != null)
         dw.Dispose();
@@ -69,8 +62,8 @@ internal class ErhistMaster
     {
       if (reader != null)
         reader.Close();
-      if (sqlite_cmd1 != null)
-        sqlite_cmd1.Dispose();
+      if (command != null)
+        command.Dispose();
       G_tracelog.trace_err("..\\inc\\ErhistMaster.cpp", 156, "FirstLineErhist()", ex.ToString());
       return -1;
     }
@@ -79,8 +72,6 @@ internal class ErhistMaster
 
   public int UpdateLine(SQLiteConnection connection)
   {
-    new SqlMaster(G_tracelog);
-
     string sql = "SELECT * FROM erhistset";
     SQLiteDataReader reader = null;
     try
@@ -90,11 +81,10 @@ internal class ErhistMaster
       comand.ExecuteNonQuery();
       while (reader.Read())
       {
-        DateTime temp_dt = new DateTime();
-        temp_dt = DateTime.Parse(reader[1].ToString());
+        DateTime changeTime = DateTime.Parse(reader[1].ToString());
         // Only changes at or after the seed snapshot's time are applied. DTParamsReturn runs its
         // queries again on every row, so each iteration costs several full reads.
-        if (temp_dt.Ticks >= DTParamsReturn(connection))
+        if (changeTime.Ticks >= DTParamsReturn(connection))
         {
           // The last erhist row is duplicated first, and the UPDATE below then changes only that
           // copy. Without the copy, the previous history row would be overwritten.
@@ -106,15 +96,8 @@ internal class ErhistMaster
           comand.Parameters.Clear();
           comand.Parameters.AddWithValue("@dtime", reader[1].ToString());
           comand.Parameters.AddWithValue("@value", reader[3]);
-          try
-          {
-            comand.ExecuteNonQuery();
-          }
-          catch (Exception)
-          {
-            // A failed update fails the whole run below, which rolls back the duplicated rows.
-            throw;
-          }
+          // A failed update fails the whole run below, which rolls back the duplicated rows.
+          comand.ExecuteNonQuery();
         }
       }
       reader.Close();
@@ -146,20 +129,20 @@ internal class ErhistMaster
     if (G_sqlMaster.CreateTableErhist(open_connection) == -1)
       return -1;
 
-    // Despite its name, _DateMin holds the DTime of the newest erhistset row, and it is only
-    // checked for emptiness. _DateMax holds the oldest one.
-    var _DateMin = _GetDateLast(open_connection, "erhistset");
-    if (_DateMin == "")
+    // _DateLast holds the DTime of the newest erhistset row, and it is only checked for
+    // emptiness. _DateFirst holds the oldest one.
+    var _DateLast = _GetDateLast(open_connection, "erhistset");
+    if (_DateLast == "")
       return -1;
-    var _DateMax = _GetDateMinPeriod(open_connection, "erhistset");
-    if (_DateMax == "")
+    var _DateFirst = _GetDateMinPeriod(open_connection, "erhistset");
+    if (_DateFirst == "")
       return -1;
 
     string tablename = "params";
     // The subquery without LIMIT gives the first row SQLite returns, which with ORDER BY ID DESC
     // is the newest snapshot at or before the oldest change.
     sql = "SELECT * FROM {0} WHERE  ID =  (SELECT ID FROM {0} WHERE  DTime<=  '{1}' ORDER BY ID DESC)";
-    sql = String.Format(sql, tablename, _DateMax);
+    sql = String.Format(sql, tablename, _DateFirst);
     row = G_sqlMaster.ReadOneRow(open_connection, sql);
     if (row == null)
       return -1;
@@ -191,7 +174,6 @@ internal class ErhistMaster
     var cmd = new SQLiteCommand(sql, open_connection);
 
     sourse_reader = cmd.ExecuteReader();
-    cmd.CommandText = sql;
 
     transaction_units_count = 1;
     var transaction = open_connection.BeginTransaction();
@@ -258,72 +240,66 @@ internal class ErhistMaster
   /// </summary>
   private int PointIDReturn(SQLiteConnection connection)
   {
-    string[] str;
-    int num1;
-    int num2;
-    uint num3;
+    string[] ids;
+    int count;
+    int index;
+    uint max;
     SqlMaster sqlMaster = new SqlMaster(G_tracelog);
-    num3 = 0;
+    max = 0;
     IDisposable dw;
 
     {
-      string si;
-      uint val1, min;
-      val1 = 0;
+      uint pointID, min;
+      pointID = 0;
       min = uint.MaxValue;
-      si = "ID";
-      // This result is used only for its length, and loc3 is never read.
-      string[] loc3 = new string[sqlMaster.ReadField(connection, "erhistset", si, si, "ASC").Length];
-      string fName = "ID";
-      str = sqlMaster.ReadField(connection, "erhistset", fName, fName, "ASC");
-      num1 = str.Length;
+      ids = sqlMaster.ReadField(connection, "erhistset", "ID", "ID", "ASC");
+      count = ids.Length;
 
-      if (num1 < 200)
+      if (count < 200)
       {
-        num2 = 0;
-        if (0 < num1)
+        index = 0;
+        if (0 < count)
         {
           do
           {
-            if ((uint)Convert.ToInt32(str[num2]) < min)
-              min = (uint)Convert.ToInt32(str[num2]);
-            ++num2;
+            if ((uint)Convert.ToInt32(ids[index]) < min)
+              min = (uint)Convert.ToInt32(ids[index]);
+            ++index;
           }
-          while (num2 < str.Length);
+          while (index < ids.Length);
         }
-        val1 = min;
+        pointID = min;
       }
       else
       {
-        num2 = 0;
-        if (0 < num1)
+        index = 0;
+        if (0 < count)
         {
           do
           {
-            if ((uint)Convert.ToInt32(str[num2]) > num3)
-              num3 = (uint)Convert.ToInt32(str[num2]);
-            ++num2;
+            if ((uint)Convert.ToInt32(ids[index]) > max)
+              max = (uint)Convert.ToInt32(ids[index]);
+            ++index;
           }
-          while (num2 < str.Length);
+          while (index < ids.Length);
         }
         // This is unsigned arithmetic, so a maximum below 200 wraps around and then becomes
         // negative when cast to int.
-        val1 = num3 - 200;
+        pointID = max - 200;
       }
 
       dw = sqlMaster as IDisposable;
       if (dw != null)
         dw.Dispose();
-      return (int)val1;
+      return (int)pointID;
     }
   }
 
   private string TimePointReturn(SQLiteConnection connection, int begin_point)
   {
     SQLiteDataReader reader;
-    int num1 = begin_point;
 
-    reader = new SQLiteCommand("SELECT erhistset.DTime FROM erhistset WHERE erhistset.ID = " + num1, connection).ExecuteReader();
+    reader = new SQLiteCommand("SELECT erhistset.DTime FROM erhistset WHERE erhistset.ID = " + begin_point, connection).ExecuteReader();
     reader.Read();
     string temp_str = reader[0].ToString();
     reader.Close();
@@ -337,45 +313,37 @@ internal class ErhistMaster
   /// </summary>
   private int IDParamsReturn(SQLiteConnection connection)
   {
-    int j, num3 = default(int);
-    string[] polotennce_dala;
+    int j, paramsIndex = default(int);
+    string[] paramsDates;
     SqlMaster sqlMaster;
     SQLiteDataReader reader;
     IDisposable dw;
 
-    int num1, num6;
-    DateTime dtErhist, dtParams;
-    dtErhist = default(DateTime);
-    dtParams = default(DateTime);
+    DateTime dtErhist;
     sqlMaster = new SqlMaster(G_tracelog);
 
-    num1 = PointIDReturn(connection);
-    dtErhist = DateTime.Parse(TimePointReturn(connection, num1));
-    var resu = sqlMaster.ReadField(connection, "params", "DTime");
-    string[] parvals = new string[resu.Length];
-    string filename = "DTime";
-    polotennce_dala = sqlMaster.ReadField(connection, "params", filename);
-    int length = polotennce_dala.Length;
+    dtErhist = DateTime.Parse(TimePointReturn(connection, PointIDReturn(connection)));
+    paramsDates = sqlMaster.ReadField(connection, "params", "DTime");
+    int length = paramsDates.Length;
 
     j = 0;
     if (0 < length)
     {
       do
       {
-        if (DateTime.Parse(polotennce_dala[j].ToString()) <= dtErhist)
+        if (DateTime.Parse(paramsDates[j].ToString()) <= dtErhist)
         {
-          num3 = j;
+          paramsIndex = j;
         }
         ++j;
       }
-      while (j < polotennce_dala.Length);
+      while (j < paramsDates.Length);
     }
     dw = sqlMaster as IDisposable;
     if (dw != null)
       dw.Dispose();
-    num6 = num3;
     // The value read here is discarded, so the query only has to succeed.
-    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
+    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + paramsIndex, connection).ExecuteReader();
     try
     {
       reader.Read();
@@ -385,7 +353,7 @@ internal class ErhistMaster
     {
       reader.Close();
     }
-    return num3;
+    return paramsIndex;
   }
 
   /// <summary>
@@ -433,7 +401,7 @@ internal class ErhistMaster
     SqlMaster sqlMaster = new SqlMaster(G_tracelog);
 
     // The result is unused, but the call still runs its queries and can throw.
-    int num1 = IDParamsReturn(connection);
+    IDParamsReturn(connection);
 
     reader = new SQLiteCommand("SELECT* FROM erhist WHERE erhist.ID = (SELECT MAX(id) FROM erhist)", connection).ExecuteReader();
     reader.Read();
@@ -468,13 +436,12 @@ internal class ErhistMaster
   {
     string temp_s0;
     string[] obj;
-    int i, max;
+    int i;
     SQLiteDataReader reader;
     SQLiteCommand command;
     IDisposable dw;
     SqlMaster sqlMaster = new SqlMaster(G_tracelog);
-    string temp_s, temp_s2;
-    string[] temp_obj2 = null;
+    string temp_s;
 
     // Column names come from table_info, whose column 1 is the name. Column 0 is skipped so that
     // SQLite assigns the ID.
@@ -514,10 +481,8 @@ internal class ErhistMaster
       }
       while (i < obj.Length - 1);
     }
-    temp_s2 = temp_s0;
-    temp_obj2 = obj;
     // Needs at least one column. The last name closes the list without a trailing comma.
-    temp_s0 = temp_s2 + temp_obj2[temp_obj2.Length - 1] + ")";
+    temp_s0 = temp_s0 + obj[obj.Length - 1] + ")";
 
     temp_s = "INSERT INTO erhist " + temp_s0 + " VALUES " +
       LastLineErhist(connection);
@@ -535,44 +500,36 @@ internal class ErhistMaster
   /// </summary>
   private long DTParamsReturn(SQLiteConnection connection)
   {
-    int j, num3 = default(int);
-    string[] polotennce_dala;
+    int j, paramsIndex = default(int);
+    string[] paramsDates;
     SqlMaster sqlMaster;
     SQLiteDataReader reader;
     IDisposable dw;
 
-    int num1, num6;
-    DateTime dtErhist, dtParams;
-    dtErhist = default(DateTime);
-    dtParams = default(DateTime);
+    DateTime dtErhist, dtParams = default(DateTime);
     sqlMaster = new SqlMaster(G_tracelog);
 
-    num1 = PointIDReturn(connection);
-    dtErhist = DateTime.Parse(TimePointReturn(connection, num1));
-    var resu = sqlMaster.ReadField(connection, "params", "DTime");
-    string[] parvals = new string[resu.Length];
-    string filename = "DTime";
-    polotennce_dala = sqlMaster.ReadField(connection, "params", filename);
-    int length = polotennce_dala.Length;
+    dtErhist = DateTime.Parse(TimePointReturn(connection, PointIDReturn(connection)));
+    paramsDates = sqlMaster.ReadField(connection, "params", "DTime");
+    int length = paramsDates.Length;
 
     j = 0;
     if (0 < length)
     {
       do
       {
-        if (DateTime.Parse(polotennce_dala[j].ToString()) <= dtErhist)
+        if (DateTime.Parse(paramsDates[j].ToString()) <= dtErhist)
         {
-          num3 = j;
+          paramsIndex = j;
         }
         ++j;
       }
-      while (j < polotennce_dala.Length);
+      while (j < paramsDates.Length);
     }
     dw = sqlMaster as IDisposable;
     if (dw != null)
       dw.Dispose();
-    num6 = num3;
-    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + num6, connection).ExecuteReader();
+    reader = new SQLiteCommand("SELECT params.DTime FROM params WHERE params.ID = " + paramsIndex, connection).ExecuteReader();
     try
     {
       reader.Read();
@@ -664,22 +621,19 @@ internal class ErhistMaster
 
   private bool _IsValuePresent(ref string[] ary, string value)
   {
-    string[] temp;
     int j;
     j = 0;
-    temp = ary;
-    if (0 < temp.Length)
+    if (0 < ary.Length)
     {
       do
       {
-        if (temp[j] == value)
+        if (ary[j] == value)
         {
           return true;
         }
         ++j;
-        temp = ary;
       }
-      while (j < temp.Length);
+      while (j < ary.Length);
     }
     return false;
   }
@@ -687,21 +641,18 @@ internal class ErhistMaster
   private int _FindIDValue(ref string[] ary, string value)
   {
     int i;
-    string[] obj;
     i = 0;
-    obj = ary;
-    if (0 < obj.Length)
+    if (0 < ary.Length)
     {
       do
       {
-        if (obj[i] == value)
+        if (ary[i] == value)
         {
           return i;
         }
         ++i;
-        obj = ary;
       }
-      while (i < obj.Length);
+      while (i < ary.Length);
     }
     return -1;
   }
@@ -713,27 +664,22 @@ internal class ErhistMaster
   private int _UpdateRow(ref string[] fields_name, ref string[] row, string field_name, string field_value, int DTime_FieldID, string DTime, int new_id)
   {
     int i;
-    string[] obj;
-    int num;
-    obj = fields_name;
-    num = obj.Length;
-    if (num != row.Length)
+    if (fields_name.Length != row.Length)
       return -1;
     i = 0;
-    if (0 < num)
+    if (0 < fields_name.Length)
     {
       do
       {
-        if (obj[i] == field_name)
+        if (fields_name[i] == field_name)
         {
           break;
         }
         ++i;
-        obj = fields_name;
       }
-      while (i < obj.Length);
+      while (i < fields_name.Length);
     }
-    if (i >= obj.Length)
+    if (i >= fields_name.Length)
       return -1;
 
     row[0] = new_id.ToString();
