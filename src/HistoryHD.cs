@@ -163,9 +163,8 @@ class HistoryHD : Component
                             // raw 1234 with Degree 2 gives 12.34. dIndex resets per block, so the
                             // dictionary order must match the order of the scaled parameters in
                             // the block.
-                            double val = (double)fromReader.ReadInt32() / Convert.ToDouble(_degree[dIndex]);
-                            double val_str = val;
-                            insertRow[cur_p] = val_str.ToString();
+                            double val = fromReader.ReadInt32() / Convert.ToDouble(_degree[dIndex]);
+                            insertRow[cur_p] = val.ToString();
                             
                             // The culture may use a comma as the decimal separator; inside the
                             // VALUES list a comma would split one value into two columns.
@@ -304,8 +303,6 @@ class HistoryHD : Component
             transaction = new SQLiteCommand("BEGIN", open_connection);
             transaction.ExecuteNonQuery();
 
-            SqlMaster _sqlMaster = new SqlMaster(this.G_tracelog);
-
             String[] insertRow = new String[G_size_block];
 
             String packString = "";
@@ -337,8 +334,8 @@ class HistoryHD : Component
                     short _opVal = fromReader.ReadInt16();
                     insertRow[2] = _opVal.ToString();
 
-                    int _now = fromReader.ReadInt32();
-                    string now = _now.ToString();
+                    int _setNum = fromReader.ReadInt32();
+                    string setNum = _setNum.ToString();
 
                     int _set_old = fromReader.ReadInt32();
                     insertRow[4] = _set_old.ToString();
@@ -346,15 +343,15 @@ class HistoryHD : Component
                     int _set_new = fromReader.ReadInt32();
                     insertRow[5] = _set_new.ToString();
 
-                    insertRow[3] = now;
+                    insertRow[3] = setNum;
 
                     int digits = 1;
                     // The setting number is the key into settings_dictionary. The old and new
                     // values are divided by 10^Degree of that setting. Setting number 0 always
                     // stays unscaled.
-                    if (degreeByID.TryGetValue(now, out sId))
+                    if (degreeByID.TryGetValue(setNum, out sId))
                     {
-                        if (now != "0")
+                        if (setNum != "0")
                         {
                             digits = Convert.ToInt32(sId);
                         }
@@ -384,7 +381,7 @@ class HistoryHD : Component
                         int set_params = fromReader.ReadInt32();
                         // degreeArray follows the enumeration order of the dictionary, so the
                         // scaling of the trailing parameters depends on that order.
-                        double set_params_d = (double)set_params / Convert.ToDouble(degreeArray[degree_Index]);
+                        double set_params_d = set_params / Convert.ToDouble(degreeArray[degree_Index]);
 
                         insertRow[cur_p] = set_params_d.ToString();
                         insertRow[cur_p] = insertRow[cur_p].Replace(',', '.');
@@ -541,7 +538,6 @@ class HistoryHD : Component
             String param = "";
 
             int cur_pos = 0;
-            int cur_p = 0;
             int count = 0;
             string sId = "";
 
@@ -583,7 +579,7 @@ class HistoryHD : Component
 
                     if (mul != 1)
                     {
-                        double _newPar_d = (double)Convert.ToDouble(insertRow[3]) / ((double)mul);
+                        double _newPar_d = Convert.ToDouble(insertRow[3]) / mul;
                         insertRow[3] = _newPar_d.ToString();
                         insertRow[3] = insertRow[3].Replace(',', '.');
                     }
@@ -609,7 +605,6 @@ class HistoryHD : Component
                 packString += this.MultiInsert(insertRow);
 
                 count++;
-                cur_p = 0;
             }
 
             if (packString != "")
@@ -685,7 +680,7 @@ class HistoryHD : Component
 
         string[] ary = null;
 
-        string[] dups = _sqlMaster.ReadField(connection, "params_dictionary", "id");
+        string[] ids = _sqlMaster.ReadField(connection, "params_dictionary", "id");
 
         // The first 8 columns are fixed and match the header plus the service slots used by
         // MakeParams. One column "p<id>" is then added per params_dictionary row.
@@ -700,10 +695,10 @@ class HistoryHD : Component
         ary[6] = "KODI_PUPCH";
         ary[7] = "KODI_KSU";
 
-        for (int i = 0; i<dups.Length; i++ )
+        for (int i = 0; i<ids.Length; i++ )
         {
             Array.Resize<string>(ref ary, ary.Length + 1);            
-            ary[8 + i] = "p" + dups[i];
+            ary[8 + i] = "p" + ids[i];
         }
 
         return ary;
@@ -723,7 +718,7 @@ class HistoryHD : Component
         // settings_dictionary rows, or the indexing throws.
         String[] ary = new String[lenght];
 
-        String[] dups = _sqlMaster.ReadField(connection, "settings_dictionary", "id");
+        String[] ids = _sqlMaster.ReadField(connection, "settings_dictionary", "id");
 
 
         ary[0] = "ID";
@@ -733,8 +728,8 @@ class HistoryHD : Component
         ary[4] = "Set_Old";
         ary[5] = "Set_New";
 
-        for (int j =0; j<dups.Length; j++)
-           ary[j + 6] = "p" + dups[j];
+        for (int j =0; j<ids.Length; j++)
+           ary[j + 6] = "p" + ids[j];
 
         return ary;
     }
@@ -843,7 +838,7 @@ class HistoryHD : Component
 
         // A missing constant row means no scaling.
         if (reader.Read())
-            consider_the_degree = Convert.ToInt32(reader[0]) != 0 ? true : false;
+            consider_the_degree = Convert.ToInt32(reader[0]) != 0;
         reader.Close();
         sqliteCmd.Dispose();
 

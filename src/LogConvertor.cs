@@ -35,16 +35,13 @@ class LogConvertor : Component
         }
 
 
-        String connectString = "data source= " + pathDb;
         // The using block closes the connection, and rolls back the transaction, when the import
         // throws.
         using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + pathDb + "; Version=3;"))
         {
             connection.Open();
 
-            SQLiteCommand insert = new SQLiteCommand(connection);
             SQLiteTransaction transaction = connection.BeginTransaction();
-            insert.Transaction = transaction;
             Console.WriteLine("Создание таблиц");
 
             int result = AllDataToDb(pathXML, connection);
@@ -179,7 +176,7 @@ class LogConvertor : Component
                             if (reader.Name == "item" && reader.AttributeCount > 0)
                             {
 
-                                String block = "", attribute = "", value = "",fields = "";
+                                String block = "", attribute = "", value = "";
                                 int attributeCount = reader.AttributeCount;
                                 int i;
                          
@@ -354,8 +351,8 @@ class LogConvertor : Component
         {
 
         }
-        int colyichestSets = G_SqlMaster.RowCount(connection, "settings_dictionary");
-        SethistWidth = colyichestSets + 6;
+        int settingsCount = G_SqlMaster.RowCount(connection, "settings_dictionary");
+        SethistWidth = settingsCount + 6;
         G_SqlMaster.CreateTableSettings(connection);
 
         history = new HistoryHD(G_tracelog);
