@@ -42,7 +42,6 @@ class ReadSqlite
             for (int i = 0; i < reader.FieldCount; i++)
             {
                 G_grid[i, k].Value = reader[i].ToString();
-                String kk = Convert.ToString(G_grid[i, k].Value);
             }
             k++;
         }
@@ -77,7 +76,6 @@ class ReadSqlite
             for (int i = 0; i < reader.FieldCount; i++)
             {
                 G_grid[i, k].Value = reader[i].ToString();
-                String kk = Convert.ToString(G_grid[i, k].Value);
             }
             k++;
         }
@@ -112,7 +110,6 @@ class ReadSqlite
             for (int i = 0; i < reader.FieldCount; i++)
             {
                 G_grid[i, k].Value = reader[i].ToString();
-                String kk = Convert.ToString(G_grid[i, k].Value);
             }
             G_grid.RowCount++;
             k++;

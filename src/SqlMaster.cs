@@ -96,9 +96,6 @@ internal class SqlMaster
     }
     public int CreateTableSettings(SQLiteConnection connection)
     {
-        // database is not used later in this method.
-        string database = connection.DataSource;
-
         String s =
         "CREATE TABLE settings (" +
         "\"ID\" INTEGER, " +
@@ -146,9 +143,9 @@ internal class SqlMaster
         string s = "CREATE TABLE historyHD (";
         // Makes 501 INTEGER columns, f0 to f500. Only the last one, f500, has no trailing comma,
         // so the list closes cleanly at ");".
-        for (int i = 0; i <= 50 * 10; i++)
-            if (i == 50 * 10)
-                s = s + "\"f" + 50 * 10 + "\"" + " INTEGER ";
+        for (int i = 0; i <= 500; i++)
+            if (i == 500)
+                s = s + "\"f" + 500 + "\"" + " INTEGER ";
             else
                 s = s + "\"f" + i + "\"" + " INTEGER, ";
         s = s + ");";
@@ -306,9 +303,8 @@ internal class SqlMaster
         }
         if (command != null) command.Dispose();
         if (connection != null) connection.Dispose();
-        // ~(-1) is 0, so success returns 0 and failure returns -1, the same as the other methods.
         if (ok)
-            return ~(-1);
+            return 0;
         return (-1);
     }
     public int ClearDB(SQLiteConnection open_connection)
@@ -374,9 +370,7 @@ internal class SqlMaster
             // Returns the inner result. -1 from the inner call is passed through, not thrown.
             ret = ClearDB(open_connection);
             open_connection.Close();
-            using (var disposable = open_connection as IDisposable)
-            {
-            }
+            open_connection.Dispose();
         }
         catch (Exception err)
         {
@@ -883,9 +877,7 @@ internal class SqlMaster
     }/*DeleteTable*/
     public int DeleteTable(String database, String table_name)
     {
-        // The DROP statement is built again in the connection overload. Failure, including a
-        // missing table, comes back as -1.
-        string sqlt = "DROP TABLE " + table_name;
+        // Failure, including a missing table, comes back as -1.
         SQLiteConnection open_connection = new SQLiteConnection(
             string.Format("Data Source={0}; Version=3;", database));
         open_connection.Open();
