@@ -225,19 +225,7 @@ class HistoryHD : Component
     }catch(Exception e){
         Trace.WriteLine(string.Format("{0}::{1} > {2} ", @"..\inc\HistoryHD.cpp", "MakeParams", e.ToString()));
 
-        if (fromReader != null)
-            fromReader.Close();
-
-        if (fromFileStream != null)
-            fromFileStream.Close();
-
-        // The rows of this import are rolled back, so the connection is left with no open
-        // transaction.
-        if (transaction != null && !open_connection.AutoCommit)
-        {
-            transaction.CommandText = "ROLLBACK";
-            transaction.ExecuteNonQuery();
-        }
+        ReleaseFailedImport(fromReader, fromFileStream, transaction, open_connection);
 
         return -1;
     }
@@ -480,17 +468,7 @@ class HistoryHD : Component
         }
         catch (Exception e)
         {
-            if (fromReader != null)
-                fromReader.Close();
-
-            if (fromFileStream != null)
-                fromFileStream.Close();
-
-            if (transaction != null && !open_connection.AutoCommit)
-            {
-                transaction.CommandText = "ROLLBACK";
-                transaction.ExecuteNonQuery();
-            }
+            ReleaseFailedImport(fromReader, fromFileStream, transaction, open_connection);
 
             this.G_tracelog.trace_err(@"..\inc\HistoryHD.cpp", 485, "MakeSettings()", e.ToString());
             return -1;
@@ -516,6 +494,24 @@ class HistoryHD : Component
             return -1;
         }
         return 0;
+    }
+    /// <summary>
+    /// Closes the reader and the file of a failed import and rolls back its rows, so the
+    /// connection is left with no open transaction.
+    /// </summary>
+    private void ReleaseFailedImport(BinaryReader fromReader, FileStream fromFileStream, SQLiteCommand transaction, SQLiteConnection open_connection)
+    {
+        if (fromReader != null)
+            fromReader.Close();
+
+        if (fromFileStream != null)
+            fromFileStream.Close();
+
+        if (transaction != null && !open_connection.AutoCommit)
+        {
+            transaction.CommandText = "ROLLBACK";
+            transaction.ExecuteNonQuery();
+        }
     }
     public int MakeErhistset(string binFilePath, SQLiteConnection open_connection, string tableName, String[] fieldsNames)
     {
